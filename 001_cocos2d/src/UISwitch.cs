@@ -1,0 +1,6 @@
+/// <summary>
+/// A class that wraps XNA iPhone objects
+/// </summary>
+public class UISwitch : NSObject
+{
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// View controller held by the app delegate.
+/// </summary>
+public class RootViewController : UIViewController
+{
+	// MARK:members
+
+	protected int _autorotation;
+}
