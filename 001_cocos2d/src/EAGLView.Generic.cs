@@ -5,7 +5,6 @@ using SharpDX;
 using SharpDX.Direct3D11;
 using SharpDX.Diagnostics;
 
-using Cocos2d;
 
 public class EAGLView : UIView
 {

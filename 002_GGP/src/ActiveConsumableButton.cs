@@ -1,6 +1,4 @@
 using System;
-using Test;
-using VectorStructsNamespace;
 
 /// <summary>
 /// One slot of the active-consumables row. _locked means an item is assigned or its icon is

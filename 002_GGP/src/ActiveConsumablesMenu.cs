@@ -1,6 +1,4 @@
 using System;
-using Test;
-using VectorStructsNamespace;
 
 /// <summary>
 /// Row of three slots. Slot 0 is never level-locked; slots 1 and 2 use the level check and their

@@ -1,5 +1,4 @@
 using Cocos2D;
-using MonoTouch.Foundation;
 
 /// <summary>
 /// Counts a label from a start integer to an end integer over the action's duration, optionally

@@ -9,8 +9,6 @@ using SharpDX.Toolkit;
 using Point = SharpDX.Point;
 using Matrix = SharpDX.Matrix;
 
-using ActionState = ActionManager.ActionState;
-using BankType = LabyrinthAudioManager.BankType;
 
 /// <summary>
 /// Debug screen that picks the level, difficulty, world and control settings before loading.

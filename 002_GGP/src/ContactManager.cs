@@ -1,6 +1,5 @@
 using System;
 
-using Box2DXDebugging;
 using Cocos2D;
 using Microsoft.Xna.Framework;
 

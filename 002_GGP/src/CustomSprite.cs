@@ -1,4 +1,3 @@
-using Cocos2DHelper;
 using Cocos2D;
 
 /// <summary>

@@ -1,7 +1,5 @@
 using System;
-using SharpKit.JavaScript;
 using cocos2d;
-using cocos2d.extensions;
 
 /// <summary>
 /// Offers the solution after repeated defeats or restarts on a level, limited per session and once

@@ -1,4 +1,3 @@
-using Cocos2d;
 
 /// <summary>
 /// Node that forwards color and opacity to every child that supports them. When read, it reports

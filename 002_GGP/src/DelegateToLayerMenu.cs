@@ -1,8 +1,5 @@
-using MonoTouch.Foundation;
-using MonoTouch.UIKit;
 
 using Cocos2D;
-using Cocos2DHelper;
 
 /// <summary>
 /// Menu that hands a touch to the given layer once it moves off every item, so dragging can pass

@@ -1,6 +1,4 @@
 using Cocos2D;
-using Cocos2DHelper;
-using MonoTouch.Foundation;
 
 /// <summary>
 /// One of the nine cells of a FramedSprite; it writes its quads into the parent's shared atlas

@@ -1,7 +1,4 @@
 using System;
-using General;
-using GameHelper;
-using SFSwiftSharp;
 
 public class Achievement_mm_local
 {

@@ -1,4 +1,3 @@
-using SFSwiftSharp;
 
 public class GKPersistentScore : NSObject
 {

@@ -1,5 +1,3 @@
-using Cocos2d;
-using MonoTouch.Foundation;
 
 /// <summary>
 /// Process-wide switches for which jump controls are on. Only one instance is meant to exist;

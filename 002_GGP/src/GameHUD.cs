@@ -1,10 +1,7 @@
 using System;
-using Cocos2d;
-using MonoTouch.Foundation;
 using Box2D.Collision.Shapes;
 using Box2D;
 using SolteLix;
-using MonoTouch.UIKit;
 
 /// <summary>
 /// Heads-up display: coin and distance counters, the pause button, floating text and hazard

@@ -1,6 +1,4 @@
 using System;
-using Cocos2d;
-using MonoTouch.Foundation;
 using Box2D.Collision.Shapes;
 using Box2D;
 using SolteLix;

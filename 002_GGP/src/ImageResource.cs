@@ -1,4 +1,3 @@
-using SharpKit.JavaScript;
 using cocos2d;
 
 public class ImageResource : Resource

@@ -1,5 +1,4 @@
 using System;
-using org.cocos2d;
 
 using Cocos2D;
 

@@ -1,6 +1,5 @@
 using System;
 
-using org.cocos2d;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Storage;

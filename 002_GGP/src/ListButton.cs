@@ -1,6 +1,4 @@
 using System;
-using Test;
-using VectorStructsNamespace;
 
 /// <summary>
 /// Base for list rows: scaled row background, vertical side bars and top and bottom dividers.

@@ -1,9 +1,5 @@
 using System;
 using Cocos2D;
-using MonsterLove.Analytics;
-using CoreGraphics;
-using Foundation;
-using UIKit;
 
 /// <summary>
 /// Upsell overlay for the free version. It is found again by kPromotionalScreenTag, and it pauses

@@ -1,9 +1,5 @@
-using UIKit;
 using cocos2d;
 using System.Runtime.CompilerServices;
-using CoreGraphics;
-using Foundation;
-using ObjCRuntime;
 
 public class LocalizationManager : NSObject
 {

@@ -1,6 +1,4 @@
 using System;
-using Cocos2d;
-using MonoTouch.Foundation;
 
 /// <summary>
 /// Base mission. Subclasses count game notifications, reset on up to two reset events, and store

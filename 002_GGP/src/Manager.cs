@@ -1,11 +1,5 @@
-using UIKit;
-using CoreGraphics;
 using cocos2d;
 using System.Runtime.CompilerServices;
-using box2d;
-using GameKit;
-using Foundation;
-using ObjCRuntime;
 
 /// <summary>
 /// Shared singleton that holds screen scaling factors, font aliases, game-service sign-in state,

@@ -1,12 +1,10 @@
 using System;
-using Definitions;
 
 #if WINDOWS_PHONE
 using Cocos2D;
 #elif NETFX_CORE
 using Cocos2D;
 #else
-using MonoTouch.Foundation;
 #endif
 
 public class MenuScene : CCLayer, RENRETIXAnimationProtocol

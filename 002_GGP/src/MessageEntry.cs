@@ -1,5 +1,4 @@
 using System;
-using SharpKit.JavaScript;
 using cocos2d;
 
 /// <summary>

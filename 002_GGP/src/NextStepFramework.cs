@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CocosDenshion;
 
 public static class NextStepExtensions {
     public static string description(this Type type) {

@@ -1,8 +1,5 @@
 using System;
 using Cocos2D;
-using MonsterLove.Cache;
-using CoreGraphics;
-using Foundation;
 
 /// <summary>
 /// Content provider that returns every format string unchanged, whatever the tag.

@@ -1,6 +1,4 @@
 using System;
-using GGEngineWP8;
-using CocosDenshion;
 using cocos2d;
 using Box2D.XNA;
 using Microsoft.Xna.Framework;

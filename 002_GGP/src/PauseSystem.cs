@@ -1,7 +1,5 @@
 using cocos2d;
 using System.Runtime.CompilerServices;
-using Foundation;
-using ObjCRuntime;
 
 /// <summary>
 /// One named pause request; each flag says which subsystem (input, time, looped sounds) that

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using cocos2d;
-using cocos2d_OpenCL;
 
 /// <summary>
 /// Base for nodes backed by a Box2D body. It keeps material values so they can be applied to

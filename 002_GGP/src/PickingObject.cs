@@ -1,4 +1,3 @@
-using CoreGraphics;
 using cocos2d;
 using System.Runtime.CompilerServices;
 

@@ -1,7 +1,5 @@
 using System;
-using SharpKit.JavaScript;
 using cocos2d;
-using cocos2d.extensions;
 using Microsoft.Phone.Info;
 using System.Xml.Serialization;
 using System.IO.IsolatedStorage;

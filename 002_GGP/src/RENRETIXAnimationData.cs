@@ -1,4 +1,3 @@
-using Box2DXDebugging;
 using Cocos2D;
 
 /// <summary>

@@ -1,6 +1,4 @@
 using System;
-using SharpKit.JavaScript;
-using cocos2d.extensions;
 using cocos2d;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using SharpKit.JavaScript;
 
 /// <summary>
 /// Reference-counted resource. The first reference schedules a load, dropping the last one

@@ -1,5 +1,4 @@
 using System;
-using SharpKit.JavaScript;
 
 /// <summary>
 /// Describes one resource: its type name, logical name, parameters, and the name used on disk.

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 
 using cocos2d;
-using CocosDenshion;
 
 using Microsoft.Xna.Framework;
 

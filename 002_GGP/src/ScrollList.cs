@@ -1,7 +1,5 @@
 using System;
 using Cocos2D;
-using CocosDenshion;
-using MonoTouch.UIKit;
 
 
 public class ScrollList : CCMenu

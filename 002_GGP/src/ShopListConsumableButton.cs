@@ -1,5 +1,4 @@
 using System;
-using CocosDenshion;
 /// <summary>
 /// Row for a consumable that also shows its stock and level, and adds "amount" units to the stock
 /// after a purchase.

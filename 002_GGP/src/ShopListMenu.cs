@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Cocos2D;
-using CocosDenshion;
 
 using SharpDX;
 using SharpDX.Toolkit;

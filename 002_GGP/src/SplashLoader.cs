@@ -1,5 +1,4 @@
 using Cocos2D;
-using CocosDenshion;
 
 /// <summary>
 /// Splash screen that loads global resources and then the main menu's resources on a per-frame

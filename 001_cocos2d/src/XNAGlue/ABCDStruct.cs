@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 
-namespace XNAGlue
+namespace Cocos2D
 {
 	/// <summary>
 	/// Sequential layout keeps the four fields in declared order.

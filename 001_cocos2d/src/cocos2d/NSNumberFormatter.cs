@@ -1,4 +1,3 @@
-using SIZE = cocos2d.CCSize;
 
 namespace cocos2d
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SIZE = cocos2d.CCSize;
 
 namespace cocos2d
 {

@@ -1,6 +1,5 @@
 using System;
 using Cocos2D;
-using CocosDenshion;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;

@@ -1,5 +1,3 @@
-using Foundation;
-using CoreGraphics;
 
 namespace SolteLix
 {

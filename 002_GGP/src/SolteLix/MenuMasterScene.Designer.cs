@@ -1,5 +1,3 @@
-using Foundation;
-using CoreGraphics;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework;

@@ -1,4 +1,3 @@
-using Foundation;
 
 namespace SolteLix
 {

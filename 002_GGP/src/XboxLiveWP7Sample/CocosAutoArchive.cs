@@ -1,18 +1,15 @@
 using DLCFramework;
 using Microsoft.Phone.Marketplace;
 using cocos2d;
-using CocosDenshion;
 using Microsoft.Xna.Framework.Input.Touch;
 using std;
 using XboxLiveWP7Sample;
-using ColorMatch;
 using System.Windows;
 using System.Windows.Media;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using SharpDX;
-using GorillaTools;
 using SharpDX.Toolkit.Audio;
 using Vector2 = SharpDX.Vector2;
 using Rectangle = SharpDX.Rectangle;

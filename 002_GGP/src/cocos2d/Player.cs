@@ -2,8 +2,6 @@ namespace cocos2d
 {
 	using Microsoft.Xna.Framework;
 
-	using CC_DEVELOP;
-	using org.cocos2d;
 	using Box2D.XNA;
 	using System;
 

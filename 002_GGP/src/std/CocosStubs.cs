@@ -1,14 +1,10 @@
 using System.Collections.Generic;
-using CocosDenshion;
 using cocos2d;
 using System.Windows;
-using GorillaTools;
 using System.Windows.Resources;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using UltimateColor;
 using SharpDX.Xna.Framework.Graphics;
-using ColorMatch;
 using Microsoft.Phone.Marketplace;
 
 public class TestFlight {
