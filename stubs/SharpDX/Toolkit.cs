@@ -304,7 +304,7 @@ namespace SharpDX.Toolkit.Content
 			{
 				byte[] header = new byte[20];
 				using (var stream = File.OpenRead(path))
-					if (stream.Read(header, 0, 20) != 20 || header[0] != 'D' || header[1] != 'D' || header[2] != 'S' || header[3] != ' ')
+					if (stream.ReadAtLeast(header, 20, false) != 20 || header[0] != 'D' || header[1] != 'D' || header[2] != 'S' || header[3] != ' ')
 						throw new InvalidDataException("Not a DDS file: " + assetName);
 				return (T)(object)new Texture2D(BitConverter.ToInt32(header, 16), BitConverter.ToInt32(header, 12));
 			}
