@@ -60,11 +60,8 @@ namespace SharpDX.Direct3D11
 		// Pinned, so a mapped pointer stays valid.
 		internal readonly byte[] data;
 
-		public BufferDescription Description { get; private set; }
-
 		public Buffer(Device device, BufferDescription description)
 		{
-			Description = description;
 			data = GC.AllocateArray<byte>(description.SizeInBytes, true);
 		}
 

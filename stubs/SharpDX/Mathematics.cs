@@ -14,9 +14,7 @@ namespace SharpDX
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.X + b.X, a.Y + b.Y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.X - b.X, a.Y - b.Y); }
 		public static Vector2 operator *(Vector2 a, float s) { return new Vector2(a.X * s, a.Y * s); }
-		public static Vector2 operator *(float s, Vector2 a) { return new Vector2(a.X * s, a.Y * s); }
 		public static Vector2 operator /(Vector2 a, float s) { return new Vector2(a.X / s, a.Y / s); }
-		public override string ToString() { return "X:" + X + " Y:" + Y; }
 	}
 
 	public struct Vector3
@@ -167,11 +165,6 @@ namespace SharpDX
 		public int X, Y, Width, Height;
 
 		public Rectangle(int x, int y, int width, int height) { X = x; Y = y; Width = width; Height = height; }
-
-		public int Left { get { return X; } }
-		public int Top { get { return Y; } }
-		public int Right { get { return X + Width; } }
-		public int Bottom { get { return Y + Height; } }
 	}
 
 	public struct RectangleF
