@@ -5,7 +5,6 @@ using SharpDX.Toolkit.Graphics;
 using SharpDX.Toolkit;
 using SharpDX.Toolkit.Input;
 using Microsoft.Xna.Framework.Input.Touch;
-using Microsoft.Xna.Framework.Storage;
 using SharpDX.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;

@@ -2,7 +2,6 @@ using System;
 
 
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Storage;
 
 using Cocos2D;
 
