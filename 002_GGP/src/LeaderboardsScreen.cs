@@ -9,6 +9,7 @@ using SharpDX.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using XboxLiveWP7Sample;
+using Vector2 = SharpDX.Vector2;
 
 public class LeaderboardsScreen : XboxLiveScreen
 {
