@@ -52,7 +52,7 @@ namespace Microsoft.Xna.Framework
 		public override string ToString() { return "{X:" + X + " Y:" + Y + "}"; }
 	}
 
-	public struct Vector3 : IEquatable<Vector3>
+	public struct Vector3
 	{
 		public float X;
 		public float Y;
@@ -62,21 +62,6 @@ namespace Microsoft.Xna.Framework
 
 		public Vector3(float x, float y, float z) { X = x; Y = y; Z = z; }
 
-		public float Length() { return (float)Math.Sqrt(X * X + Y * Y + Z * Z); }
-		public float LengthSquared() { return X * X + Y * Y + Z * Z; }
-
-		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z); }
-		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z); }
-		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.X, -a.Y, -a.Z); }
-		public static Vector3 operator *(Vector3 a, float s) { return new Vector3(a.X * s, a.Y * s, a.Z * s); }
-		public static Vector3 operator *(float s, Vector3 a) { return a * s; }
-		public static Vector3 operator /(Vector3 a, float s) { return new Vector3(a.X / s, a.Y / s, a.Z / s); }
-		public static bool operator ==(Vector3 a, Vector3 b) { return a.X == b.X && a.Y == b.Y && a.Z == b.Z; }
-		public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
-
-		public bool Equals(Vector3 o) { return this == o; }
-		public override bool Equals(object o) { return o is Vector3 && this == (Vector3)o; }
-		public override int GetHashCode() { return HashCode.Combine(X, Y, Z); }
 		public override string ToString() { return "{X:" + X + " Y:" + Y + " Z:" + Z + "}"; }
 	}
 
@@ -107,10 +92,6 @@ namespace Microsoft.Xna.Framework
 			return new Color(r * a / 255, g * a / 255, b * a / 255, a);
 		}
 
-		public static Color operator *(Color c, float s)
-		{
-			return new Color((int)(c.R * s), (int)(c.G * s), (int)(c.B * s), (int)(c.A * s));
-		}
 		public static bool operator ==(Color a, Color b) { return a.R == b.R && a.G == b.G && a.B == b.B && a.A == b.A; }
 		public static bool operator !=(Color a, Color b) { return !(a == b); }
 
@@ -119,8 +100,6 @@ namespace Microsoft.Xna.Framework
 		public override int GetHashCode() { return HashCode.Combine(R, G, B, A); }
 		public override string ToString() { return "{R:" + R + " G:" + G + " B:" + B + " A:" + A + "}"; }
 
-		public static Color Transparent { get { return new Color(0, 0, 0, 0); } }
-		public static Color Black { get { return new Color(0, 0, 0); } }
 		public static Color White { get { return new Color(255, 255, 255); } }
 		public static Color Yellow { get { return new Color(255, 255, 0); } }
 		public static Color DarkGray { get { return new Color(169, 169, 169); } }
@@ -134,14 +113,6 @@ namespace Microsoft.Xna.Framework
 		public int Height;
 
 		public Rectangle(int x, int y, int width, int height) { X = x; Y = y; Width = width; Height = height; }
-
-		public static Rectangle Empty { get { return new Rectangle(); } }
-		public int Left { get { return X; } }
-		public int Right { get { return X + Width; } }
-		public int Top { get { return Y; } }
-		public int Bottom { get { return Y + Height; } }
-
-		public bool Contains(int x, int y) { return x >= X && x < X + Width && y >= Y && y < Y + Height; }
 
 		public static bool operator ==(Rectangle a, Rectangle b) { return a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height; }
 		public static bool operator !=(Rectangle a, Rectangle b) { return !(a == b); }
@@ -161,21 +132,12 @@ namespace Microsoft.Xna.Framework
 		public float M21, M22, M23, M24;
 		public float M31, M32, M33, M34;
 		public float M41, M42, M43, M44;
-
-		public static Matrix Identity { get { return new Matrix { M11 = 1f, M22 = 1f, M33 = 1f, M44 = 1f }; } }
 	}
 
 	public static class MathHelper
 	{
 		public const float Pi = (float)Math.PI;
 		public const float PiOver2 = (float)(Math.PI / 2.0);
-		public const float PiOver4 = (float)(Math.PI / 4.0);
-		public const float TwoPi = (float)(Math.PI * 2.0);
-
-		public static float ToRadians(float degrees) { return degrees * (Pi / 180f); }
-		public static float ToDegrees(float radians) { return radians * (180f / Pi); }
-		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
-		public static float Lerp(float a, float b, float t) { return a + (b - a) * t; }
 	}
 
 	public enum PlayerIndex { One, Two, Three, Four }
