@@ -402,10 +402,7 @@ namespace Box2D
 			EndContacts(body);
 			for (b2Fixture f = body.fixtures_; f != null; f = f.next_)
 			{
-				if (destructionListener_ != null)
-				{
-					destructionListener_.SayGoodbye(f);
-				}
+				destructionListener_?.SayGoodbye(f);
 			}
 			bodies_.Remove(body);
 		}
@@ -569,10 +566,7 @@ namespace Box2D
 				if (!c.touching_)
 				{
 					c.touching_ = true;
-					if (contactListener_ != null)
-					{
-						contactListener_.BeginContact(c);
-					}
+					contactListener_?.BeginContact(c);
 				}
 			}
 		}
@@ -603,10 +597,7 @@ namespace Box2D
 		protected void End(b2Contact c)
 		{
 			c.touching_ = false;
-			if (contactListener_ != null)
-			{
-				contactListener_.EndContact(c);
-			}
+			contactListener_?.EndContact(c);
 		}
 
 		/// <summary>
