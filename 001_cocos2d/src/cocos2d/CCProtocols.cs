@@ -142,6 +142,13 @@ namespace Cocos2D
         ccBlendFunc blendFunc();
     };
 
+    /// <summary>
+    /// Marks a delegate that gets whole touch sets (see CCStandardTouchDelegate_optional).
+    /// </summary>
+    public interface CCStandardTouchDelegate
+    {
+    }
+
     public interface CCTargetedTouchDelegate
     {
        /// <summary>
