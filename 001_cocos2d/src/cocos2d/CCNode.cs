@@ -176,11 +176,15 @@ namespace cocos2d
 
 		protected virtual void detachChild(CCNode child, bool doCleanup)
 		{
-			// Off-stage first, then cleanup, as in cocos2d.
+			// Off-stage first, then cleanup; a cleaned-up child is deallocated unless it opted out.
 			if (isRunning_)
 				child.onExit();
 			if (doCleanup)
+			{
 				child.cleanup();
+				if (!child.hackDisableDeallocOnCleanup)
+					child.dealloc();
+			}
 			child.setParent(null);
 			children_.removeObject(child);
 		}
