@@ -137,10 +137,10 @@ public class EAGLView : UIView
 		BlendOption destAlpha = BlendOption.One;
 		switch (sfactor_)
 		{
-		case GL_ONE:
+		case gl.GL_ONE:
 			src = srcAlpha=BlendOption.One;
 			break;
-		case GL_ZERO:
+		case gl.GL_ZERO:
 			src = srcAlpha=BlendOption.Zero;
 			break;
 		// Only one, zero and the factors 30 and 31 are mapped; any other value leaves One. The
@@ -155,10 +155,10 @@ public class EAGLView : UIView
 
 		switch (dfactor_)
 		{
-		case GL_ONE:
+		case gl.GL_ONE:
 			dest = destAlpha=BlendOption.One;
 			break;
-		case GL_ZERO:
+		case gl.GL_ZERO:
 			dest = destAlpha=BlendOption.Zero;
 			break;
 		case 30:
