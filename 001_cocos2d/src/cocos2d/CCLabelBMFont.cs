@@ -82,7 +82,7 @@ namespace cocos2d
 		{
 			if (!configurations_.TryGetValue(fntFile, out configuration_))
 				configurations_[fntFile] = configuration_ = new Configuration(fntFile);
-			initWithTexture(CCTextureCache.sharedTextureCache().addImage(configuration_.atlasName), (uint)text.Length);
+			base.initWithTexture(CCTextureCache.sharedTextureCache().addImage(configuration_.atlasName), (uint)text.Length);
 			anchorPoint_ = new CGPoint(0.5f, 0.5f);
 			setString(text);
 			return this;

@@ -179,7 +179,7 @@ namespace cocos2d
 			endOpacity_ = end.a;
 			vector_ = v;
 			CGSize s = CCDirector.sharedDirector().winSize();
-			return initWithColor(new ccColor4B(start.r, start.g, start.b, 255), s.width, s.height);
+			return base.initWithColor(new ccColor4B(start.r, start.g, start.b, 255), s.width, s.height);
 		}
 
 		/// <summary>

@@ -246,7 +246,7 @@ namespace cocos2d
 
 		public virtual object initWithTarget(object target, SEL selector)
 		{
-			init();
+			base.init();
 			anchorPoint_ = new CGPoint(0.5f, 0.5f);
 			target_ = target;
 			selector_ = selector;
@@ -293,7 +293,7 @@ namespace cocos2d
 
 		public virtual object initFromNormalSprite(CCSprite normalSprite, CCSprite selectedSprite, CCSprite disabledSprite, object target, SEL selector)
 		{
-			initWithTarget(target, selector);
+			base.initWithTarget(target, selector);
 			normalImage_ = addImage(normalSprite);
 			selectedImage_ = addImage(selectedSprite);
 			disabledImage_ = addImage(disabledSprite);

@@ -29,7 +29,7 @@ namespace cocos2d
 
 		public virtual object initWithTexture(CCTexture2D tex, uint capacity)
 		{
-			init();
+			base.init();
 			textureAtlas_ = new CCTextureAtlas().initWithTexture(tex, capacity == 0 ? kDefaultCapacity : capacity);
 			return this;
 		}
