@@ -718,6 +718,22 @@ public class NSObject : id
     {
         NSObject.resourceMan = new LegacyResourceManager(resourcesName, assembly);
     }
+    /// <summary>
+    /// An override set by SetStringOverride wins; a key with no translation comes back as itself.
+    /// </summary>
+    public static string NSLocalizedString(string key, string comment)
+    {
+        string text;
+        if (NSObject.stringOverrides.TryGetValue(key, out text))
+        {
+            return text;
+        }
+        if (NSObject.resourceMan == null)
+        {
+            NSObject.resourceMan = new LegacyResourceManager(null, null);
+        }
+        return NSObject.resourceMan.GetString(key, NSObject.culture) ?? key;
+    }
     public static void SetStringOverride(string text, string overrideText)
     {
         NSObject.stringOverrides[text] = overrideText;

@@ -87,6 +87,13 @@ public static class ObjectExtensions
     public static string copy(this string o) { return o; } // because it's immutable anyway
     public static T copyWithZone<T>(this T o, object zone) { return o; }
 
+    public static bool respondsToSelector(this object o, SEL sel) { return ObjectRTTID.respondsToSelector(o, sel); }
+    public static object performSelector(this object o, SEL sel, params object[] args) { return ObjectRTTID.performSelector(o, sel, args); }
+    public static bool isKindOfClass(this object o, Type type) { return ObjectRTTID.isKindOfClass(o, type); }
+    public static Type @class(this object o) { return o.GetType(); }
+    public static object alloc(this Type type) { return ObjectRTTID.alloc(type); }
+    public static NSMethodSignature instanceMethodSignatureForSelector(this Type type, SEL sel) { return new NSMethodSignature(sel); }
+
     public static bool isEqual(this object o, object other)
     {
         // Throws when o is null, unlike the numeric helpers above.

@@ -42,12 +42,6 @@ namespace cocos2d
 	public class UIEvent : NSObject
 	{
 	}
-	
-	public class CCUIViewWrapper : CCNode
-	{
-		public UIView uiItem;
-		public byte opacity;
-	}
 }
 
 namespace cocos2d
