@@ -1,3 +1,5 @@
+using cocos2d;
+using Cocos2D;
 using System.Collections.Generic;
 using Xunit;
 
