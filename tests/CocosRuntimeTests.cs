@@ -66,9 +66,11 @@ public class CocosRuntimeTests
 		dispatcher.addTargetedDelegate(low, 0, false);
 		dispatcher.addTargetedDelegate(high, -10, true);
 
+		// The director hands the view's touches to the dispatcher.
+		CCDirector.sharedDirector().setOpenGLView(new EAGLView(new CGSize(480, 800)));
 		var touch = new UITouch(1, 2);
-		dispatcher.touchesBegan(NSSet.setWithObjects(touch), new UIEvent());
-		dispatcher.touchesEnded(NSSet.setWithObjects(touch), new UIEvent());
+		UIView.touchDelegate.touchesBegan(NSSet.setWithObjects(touch), new UIEvent());
+		UIView.touchDelegate.touchesEnded(NSSet.setWithObjects(touch), new UIEvent());
 		Assert.Equal(new[] { "high began", "high ended" }, log);
 
 		log.Clear();
