@@ -29,13 +29,13 @@ public class AchievementsScreen : XboxLiveScreen
     private SpriteFont titleFont;
     private Texture2D closeTexture;
 
-    private List<Achievement> achievements;
+    private List<SharpDX.Xna.Framework.GamerServices.Achievement> achievements;
     private int earnedGamerScore;
     private int maxGamerScore;
     private int earnedAchievements;
     private int maxAchievements;
 
-    private Button exitButton;
+    private XboxLiveWP7Sample.Button exitButton;
 
     private float yOffset;
     private float yOffsetExtra;
@@ -77,10 +77,10 @@ public class AchievementsScreen : XboxLiveScreen
 
         RectangleF viewport = ViewportBounds;
 
-        exitButton = new Button(GraphicsDevice, mainFont, "X");
+        exitButton = new XboxLiveWP7Sample.Button(GraphicsDevice, mainFont, "X");
         exitButton.Size = new Vector2(35f, 35f);
         exitButton.Position = new Vector2(viewport.Width - exitButton.Size.X - 30f, TOP_Y_OFFSET);
-        exitButton.OnClick += new Button.ClickEventHandler(OnExitButtonClicked);
+        exitButton.OnClick += new XboxLiveWP7Sample.Button.ClickEventHandler(OnExitButtonClicked);
         exitButton.IsVisible = false;
         buttonList.Add(exitButton);
 
@@ -104,7 +104,7 @@ public class AchievementsScreen : XboxLiveScreen
 
         foreach (TouchLocation touch in touches)
         {
-            foreach (Button button in buttonList)
+            foreach (XboxLiveWP7Sample.Button button in buttonList)
             {
                 // Every button sees the touch, even after an earlier one has handled it.
                 handled |= button.HandleTouch(touch);
@@ -243,7 +243,7 @@ public class AchievementsScreen : XboxLiveScreen
 
         spriteBatch.End();
 
-        foreach (Button button in buttonList)
+        foreach (XboxLiveWP7Sample.Button button in buttonList)
         {
             button.Draw(spriteBatch);
         }
@@ -290,7 +290,7 @@ public class AchievementsScreen : XboxLiveScreen
             achievements = gamer.EndGetAchievements(result);
             for (int i = 0; i < achievements.Count; i++)
             {
-                Achievement achievement = achievements[i];
+                SharpDX.Xna.Framework.GamerServices.Achievement achievement = achievements[i];
                 // Only achievements visible before being earned count toward totals or get a row.
                 if (achievement.DisplayBeforeEarned)
                 {

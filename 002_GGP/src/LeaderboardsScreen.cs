@@ -38,8 +38,8 @@ public class LeaderboardsScreen : XboxLiveScreen
     //
     // UI elements
     //
-    Button exitButton, bestScoresButton, bestScoresButton2, bestScoresButton3, bestTimesButton;
-    Button pageUpButton, pageDownButton;
+    XboxLiveWP7Sample.Button exitButton, bestScoresButton, bestScoresButton2, bestScoresButton3, bestTimesButton;
+    XboxLiveWP7Sample.Button pageUpButton, pageDownButton;
 
     LeaderboardReader leaderboardReader;
     /// <summary>
@@ -114,7 +114,7 @@ public class LeaderboardsScreen : XboxLiveScreen
         Vector2 buttonPosition = new Vector2(bounds.Width - buttonSize.X - buttonHorizontalOffset, buttonY);
 
         // Board buttons start hidden. Update shows them only after a gamer is signed in.
-        bestTimesButton = new Button(GraphicsDevice, mainFont, NSLocalizedString("Global Scores", "Leaderboards screen"));
+        bestTimesButton = new XboxLiveWP7Sample.Button(GraphicsDevice, mainFont, NSLocalizedString("Global Scores", "Leaderboards screen"));
         bestTimesButton.Position = buttonPosition;
         bestTimesButton.Size = buttonSize;
         bestTimesButton.IsVisible = false;
@@ -124,7 +124,7 @@ public class LeaderboardsScreen : XboxLiveScreen
         buttonPosition.Y += buttonOffset;
         buttonList.Add(bestTimesButton);
 
-        bestScoresButton = new Button(GraphicsDevice, mainFont, NSLocalizedString("Best Distance", "Leaderboards screen"));
+        bestScoresButton = new XboxLiveWP7Sample.Button(GraphicsDevice, mainFont, NSLocalizedString("Best Distance", "Leaderboards screen"));
         bestScoresButton.Position = buttonPosition;
         bestScoresButton.Size = buttonSize;
         bestScoresButton.IsVisible = false;
@@ -132,7 +132,7 @@ public class LeaderboardsScreen : XboxLiveScreen
         buttonPosition.Y += buttonOffset;
         buttonList.Add(bestScoresButton);
 
-        bestScoresButton2 = new Button(GraphicsDevice, mainFont, NSLocalizedString("Most Coins", "Leaderboards screen"));
+        bestScoresButton2 = new XboxLiveWP7Sample.Button(GraphicsDevice, mainFont, NSLocalizedString("Most Coins", "Leaderboards screen"));
         bestScoresButton2.Position = buttonPosition;
         bestScoresButton2.Size = buttonSize;
         bestScoresButton2.IsVisible = false;
@@ -146,7 +146,7 @@ public class LeaderboardsScreen : XboxLiveScreen
         buttonPosition.Y += buttonOffset;
         buttonPosition.Y += 10;
 
-        pageUpButton = new Button(GraphicsDevice, mainFont, NSLocalizedString("Page Up", "Leaderboards screen"));
+        pageUpButton = new XboxLiveWP7Sample.Button(GraphicsDevice, mainFont, NSLocalizedString("Page Up", "Leaderboards screen"));
         pageUpButton.Position = buttonPosition;
         pageUpButton.Size = buttonSize;
         pageUpButton.IsVisible = false;
@@ -154,7 +154,7 @@ public class LeaderboardsScreen : XboxLiveScreen
         buttonPosition.Y += buttonOffset;
         buttonList.Add(pageUpButton);
 
-        pageDownButton = new Button(GraphicsDevice, mainFont, NSLocalizedString("Page Down", "Leaderboards screen"));
+        pageDownButton = new XboxLiveWP7Sample.Button(GraphicsDevice, mainFont, NSLocalizedString("Page Down", "Leaderboards screen"));
         pageDownButton.Position = buttonPosition;
         pageDownButton.Size = buttonSize;
         pageDownButton.IsVisible = false;
@@ -162,7 +162,7 @@ public class LeaderboardsScreen : XboxLiveScreen
         buttonPosition.Y += buttonOffset;
         buttonList.Add(pageDownButton);
 
-        exitButton = new Button(GraphicsDevice, mainFont, "X");
+        exitButton = new XboxLiveWP7Sample.Button(GraphicsDevice, mainFont, "X");
         exitButton.Size = new Vector2(35, 35);
         // Placed 30 pixels in from the right edge and 20 from the top. Draw paints closeTexture at
         // this same position.
@@ -224,7 +224,7 @@ public class LeaderboardsScreen : XboxLiveScreen
 
         foreach (TouchLocation touch in touches)
         {
-            foreach (Button button in buttonList)
+            foreach (XboxLiveWP7Sample.Button button in buttonList)
             {
                 // Every button sees every touch. The handled flag only decides whether the
                 // enlarged exit hit area below is checked.

@@ -7,7 +7,7 @@ using XboxLiveWP7Sample;
 
 	public class XboxLiveScreen : CCXnaLayer 
     {
-        protected List<Button> buttonList = new List<Button>();
+        protected List<XboxLiveWP7Sample.Button> buttonList = new List<XboxLiveWP7Sample.Button>();
         private TouchLocation mouseTouch = new TouchLocation(1, TouchLocationState.Invalid, Microsoft.Xna.Framework.Vector2.Zero);
         protected TouchLocation? curMouseTouch = null;
 

@@ -1,0 +1,6 @@
+/// <summary>
+/// A button's activation callback slot.
+/// </summary>
+public struct CallbackData
+{
+}
