@@ -5,11 +5,11 @@ using SharpDX.Toolkit.Graphics;
 using SharpDX.Toolkit;
 using SharpDX.Toolkit.Input;
 using Microsoft.Xna.Framework.Input.Touch;
-using Microsoft.Xna.Framework.Storage;
 using SharpDX.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using XboxLiveWP7Sample;
+using Vector2 = SharpDX.Vector2;
 
 public class LeaderboardsScreen : XboxLiveScreen
 {
