@@ -88,8 +88,10 @@ namespace System.IO.IsolatedStorage
 			}
 			else if (value is DateTime)
 				content = ((DateTime)value).ToString("o", CultureInfo.InvariantCulture);
+			else if (value is IConvertible || value is Guid)
+				content = Convert.ToString(value, CultureInfo.InvariantCulture); // numbers, enums, Guid
 			else
-				content = Convert.ToString(value, CultureInfo.InvariantCulture); // numbers, Guid
+				throw new NotSupportedException("A setting of type " + value.GetType() + " cannot be saved");
 			return new JsonArray(Tag(value.GetType()), content);
 		}
 
@@ -123,6 +125,8 @@ namespace System.IO.IsolatedStorage
 				return DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
 			if (type == typeof(Guid))
 				return Guid.Parse(text);
+			if (type.IsEnum)
+				return Enum.Parse(type, text);
 			return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
 
