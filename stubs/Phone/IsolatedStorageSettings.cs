@@ -130,14 +130,14 @@ namespace System.IO.IsolatedStorage
 			return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
 
-		/// <summary>"{" or "[" and the item's tag for Dictionary&lt;string, T&gt; or List&lt;T&gt;, else the full type name.</summary>
+		/// <summary>"{" or "[" and the item's tag for Dictionary&lt;string, T&gt; or List&lt;T&gt;, else the type's name.</summary>
 		static string Tag(Type type)
 		{
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>))
 				return "{" + Tag(type.GetGenericArguments()[1]);
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 				return "[" + Tag(type.GetGenericArguments()[0]);
-			return type.FullName;
+			return type.Assembly == typeof(object).Assembly ? type.FullName : type.AssemblyQualifiedName;
 		}
 
 		static Type TypeOf(string tag)
