@@ -244,18 +244,9 @@ namespace Microsoft.Phone.Tasks
 	}
 }
 
-// Named by `using` only: one type each so the namespaces exist.
-namespace Microsoft.Phone.Info
-{
-	/// <summary>Stand-in for the device status API; nothing here is called.</summary>
-	public static class DeviceStatus { }
-}
-
-namespace Microsoft.Phone.Net.NetworkInformation
-{
-	/// <summary>Stand-in for the network status API; nothing here is called.</summary>
-	public static class DeviceNetworkInformation { }
-}
+// Named by `using` only.
+namespace Microsoft.Phone.Info { internal static class NamespaceMarker { } }
+namespace Microsoft.Phone.Net { internal static class NamespaceMarker { } }
 
 namespace Microsoft.Devices.Sensors
 {

@@ -259,15 +259,6 @@ namespace System.Windows.Controls
 	}
 }
 
-// Named by `using` only: one type each so the namespaces exist.
-namespace System.Windows.Media
-{
-	/// <summary>Stand-in for the Silverlight render clock; nothing here is called.</summary>
-	public static class CompositionTarget { }
-}
-
-namespace System.Windows.Resources
-{
-	/// <summary>Stand-in for a package resource stream; nothing here is called.</summary>
-	public class StreamResourceInfo { }
-}
+// Named by `using` only.
+namespace System.Windows.Media { internal static class NamespaceMarker { } }
+namespace System.Windows.Resources { internal static class NamespaceMarker { } }

@@ -34,7 +34,7 @@ namespace Windows.Foundation
 namespace System.Runtime.InteropServices.WindowsRuntime
 {
 	/// <summary>Makes the async objects above from tasks.</summary>
-	public static class AsyncInfo
+	internal static class AsyncInfo
 	{
 		internal static IAsyncAction FromTask(Task task)
 		{
@@ -139,15 +139,6 @@ namespace Windows.Graphics.Display
 	}
 }
 
-// Named by `using` only: one type each so the namespaces exist.
-namespace Windows.Storage
-{
-	/// <summary>Stand-in for the WinRT app data store; nothing here is called.</summary>
-	public static class ApplicationData { }
-}
-
-namespace Windows.ApplicationModel
-{
-	/// <summary>Stand-in for the WinRT app package; nothing here is called.</summary>
-	public static class Package { }
-}
+// Named by `using` only.
+namespace Windows.Storage { internal static class NamespaceMarker { } }
+namespace Windows.ApplicationModel { internal static class NamespaceMarker { } }
