@@ -75,13 +75,22 @@ namespace System.Runtime.InteropServices.WindowsRuntime
 			get { return task_.Exception == null ? null : task_.Exception.InnerException; }
 		}
 
+		/// <summary>At once when the task has ended, so a handler's exception reaches the caller.</summary>
+		void WhenDone(Action done)
+		{
+			if (task_.IsCompleted)
+				done();
+			else
+				task_.ContinueWith(t => done(), TaskContinuationOptions.ExecuteSynchronously);
+		}
+
 		AsyncActionCompletedHandler IAsyncAction.Completed
 		{
 			get { return actionCompleted_; }
 			set
 			{
 				actionCompleted_ = value;
-				task_.ContinueWith(t => value(this, Status), TaskContinuationOptions.ExecuteSynchronously);
+				WhenDone(() => value(this, Status));
 			}
 		}
 
@@ -91,7 +100,7 @@ namespace System.Runtime.InteropServices.WindowsRuntime
 			set
 			{
 				operationCompleted_ = value;
-				task_.ContinueWith(t => value(this, Status), TaskContinuationOptions.ExecuteSynchronously);
+				WhenDone(() => value(this, Status));
 			}
 		}
 
