@@ -95,6 +95,20 @@ public enum ZOrdering
     kZOrderMenuHeaderMenuItems,
 }
 
+/// <summary>
+/// Options menu z orders: content behind the menu (z 0), frames and covers above its lights (10).
+/// </summary>
+public static class frontPackOrder
+{
+    public enum frontMenu
+    {
+        CONTENT_FRAMES = -2,
+        CREDITS_FRAMES = -1,
+        TOP_FRAME = 11,
+        TOP_COVER = 12,
+    }
+}
+
 public enum EditorDepth
 {
     /// <summary>

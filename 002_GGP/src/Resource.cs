@@ -10,6 +10,8 @@ public class Resource : NSObject
     protected const int LSScheduled = 1;
     protected const int LSLoaded = 2;
     protected const int LSUnloadScheduled = 3;
+    public const int kResourceLoadStateUnLoaded = LSNotLoaded, kResourceLoadStateLoading = LSScheduled;
+    public const int kResourceLoadStateLoaded = LSLoaded, kResourceLoadStateIncludedInUnloadedMemoryFrame = LSUnloadScheduled;
 
     protected ResourceInfo _info;
 
