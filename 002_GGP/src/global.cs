@@ -2091,13 +2091,13 @@ public static class @global
     }
 
     /// <summary>
-    /// dealloc runs only when forceDealloc is set and the object is an NSObject. The reference is
+    /// dealloc runs only when hardDealloc is set and the object is an NSObject. The reference is
     /// cleared in every case.
     /// </summary>
-    public static void SAFE_RELEASE_VAR<T>(ref T a, bool forceDealloc = false) where T : class
+    public static void SAFE_RELEASE_VAR<T>(ref T a, bool hardDealloc = false) where T : class
     {
         NSObject nsObject = a as NSObject;
-        if (forceDealloc && nsObject != null)
+        if (hardDealloc && nsObject != null)
         {
             nsObject.dealloc();
         }
