@@ -88,17 +88,3 @@ public interface ContentProviderProtocol
 public interface AnimationDelegate
 {
 }
-
-/// <summary>
-/// The application's delegate; UIApplication and Cocos2DGame send it these by selector.
-/// </summary>
-public interface UIApplicationDelegate
-{
-    bool application(UIApplication application, NSDictionary launchOptions);
-    void applicationWillResignActive(UIApplication application);
-    void applicationDidBecomeActive(UIApplication application);
-    void applicationDidEnterBackground(UIApplication application);
-    void applicationWillEnterForeground(UIApplication application);
-    void applicationSignificantTimeChange(UIApplication application);
-    void applicationBackButton(UIApplication application);
-}
