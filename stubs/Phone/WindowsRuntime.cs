@@ -9,7 +9,7 @@ using Windows.Foundation;
 
 namespace Windows.Foundation
 {
-	public enum AsyncStatus { Started, Completed, Canceled, Error }
+	public enum AsyncStatus { Completed = 1, Canceled, Error }
 
 	public delegate void AsyncActionCompletedHandler(IAsyncAction asyncInfo, AsyncStatus asyncStatus);
 	public delegate void AsyncOperationCompletedHandler<TResult>(IAsyncOperation<TResult> asyncInfo, AsyncStatus asyncStatus);
