@@ -88,8 +88,10 @@ namespace System.IO.IsolatedStorage
 			}
 			else if (value is DateTime)
 				content = ((DateTime)value).ToString("o", CultureInfo.InvariantCulture);
+			else if (value is IConvertible || value is Guid)
+				content = Convert.ToString(value, CultureInfo.InvariantCulture); // numbers, enums, Guid
 			else
-				content = Convert.ToString(value, CultureInfo.InvariantCulture); // numbers, Guid
+				throw new NotSupportedException("A setting of type " + value.GetType() + " cannot be saved");
 			return new JsonArray(Tag(value.GetType()), content);
 		}
 
@@ -123,17 +125,19 @@ namespace System.IO.IsolatedStorage
 				return DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
 			if (type == typeof(Guid))
 				return Guid.Parse(text);
+			if (type.IsEnum)
+				return Enum.Parse(type, text);
 			return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
 
-		/// <summary>"{" or "[" and the item's tag for Dictionary&lt;string, T&gt; or List&lt;T&gt;, else the full type name.</summary>
+		/// <summary>"{" or "[" and the item's tag for Dictionary&lt;string, T&gt; or List&lt;T&gt;, else the type's name.</summary>
 		static string Tag(Type type)
 		{
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>))
 				return "{" + Tag(type.GetGenericArguments()[1]);
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 				return "[" + Tag(type.GetGenericArguments()[0]);
-			return type.FullName;
+			return type.Assembly == typeof(object).Assembly ? type.FullName : type.AssemblyQualifiedName;
 		}
 
 		static Type TypeOf(string tag)
