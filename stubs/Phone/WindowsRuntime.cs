@@ -9,7 +9,7 @@ using Windows.Foundation;
 
 namespace Windows.Foundation
 {
-	public enum AsyncStatus { Started, Completed, Canceled, Error }
+	public enum AsyncStatus { Completed = 1, Canceled, Error }
 
 	public delegate void AsyncActionCompletedHandler(IAsyncAction asyncInfo, AsyncStatus asyncStatus);
 	public delegate void AsyncOperationCompletedHandler<TResult>(IAsyncOperation<TResult> asyncInfo, AsyncStatus asyncStatus);
@@ -34,7 +34,7 @@ namespace Windows.Foundation
 namespace System.Runtime.InteropServices.WindowsRuntime
 {
 	/// <summary>Makes the async objects above from tasks.</summary>
-	public static class AsyncInfo
+	internal static class AsyncInfo
 	{
 		internal static IAsyncAction FromTask(Task task)
 		{
@@ -75,13 +75,22 @@ namespace System.Runtime.InteropServices.WindowsRuntime
 			get { return task_.Exception == null ? null : task_.Exception.InnerException; }
 		}
 
+		/// <summary>At once when the task has ended, so a handler's exception reaches the caller.</summary>
+		void WhenDone(Action done)
+		{
+			if (task_.IsCompleted)
+				done();
+			else
+				task_.ContinueWith(t => done(), TaskContinuationOptions.ExecuteSynchronously);
+		}
+
 		AsyncActionCompletedHandler IAsyncAction.Completed
 		{
 			get { return actionCompleted_; }
 			set
 			{
 				actionCompleted_ = value;
-				task_.ContinueWith(t => value(this, Status), TaskContinuationOptions.ExecuteSynchronously);
+				WhenDone(() => value(this, Status));
 			}
 		}
 
@@ -91,7 +100,7 @@ namespace System.Runtime.InteropServices.WindowsRuntime
 			set
 			{
 				operationCompleted_ = value;
-				task_.ContinueWith(t => value(this, Status), TaskContinuationOptions.ExecuteSynchronously);
+				WhenDone(() => value(this, Status));
 			}
 		}
 
@@ -139,15 +148,6 @@ namespace Windows.Graphics.Display
 	}
 }
 
-// Named by `using` only: one type each so the namespaces exist.
-namespace Windows.Storage
-{
-	/// <summary>Stand-in for the WinRT app data store; nothing here is called.</summary>
-	public static class ApplicationData { }
-}
-
-namespace Windows.ApplicationModel
-{
-	/// <summary>Stand-in for the WinRT app package; nothing here is called.</summary>
-	public static class Package { }
-}
+// Named by `using` only.
+namespace Windows.Storage { internal static class NamespaceMarker { } }
+namespace Windows.ApplicationModel { internal static class NamespaceMarker { } }
