@@ -26,6 +26,12 @@ public class EAGLView : UIView
 	public void swapBuffers()
 	{
 	}
+	/// <summary>
+	/// Views are not tracked (UIWindow.addSubview keeps none), so there is nothing to detach.
+	/// </summary>
+	public void removeFromSuperview()
+	{
+	}
 
 	bool exclusiveTouch_ = true; 
 

@@ -562,11 +562,11 @@ public static class gl
         if (indices != null)
         {
             // Create array of indices that correspond to the vertices we'd like to draw used
-            dxTextureAtlas.RenderTriangleList(pointList, indices, vertexCount, textureBound, indicesCount, indicesOffset, hackWrapHack: true);
+            dxTextureAtlas.RenderTriangleList(pointList, indices, vertexCount, textureBound, indicesCount, indicesOffset);
         }
         else
         {
-            dxTextureAtlas.RenderTriangleStrip(pointList, vertexCount, textureBound, hackWrapHack: true);
+            dxTextureAtlas.RenderTriangleStrip(pointList, vertexCount, textureBound);
         }
     }
 
@@ -599,7 +599,7 @@ public static class gl
     {
         // Unlike DrawArrays, a strip of exactly 3 vertices is skipped here too.
         if (vertexCount <= 3) return;
-        dxTextureAtlas.RenderTriangleStrip(points, vertexCount, textureBound, hackWrapHack: true);
+        dxTextureAtlas.RenderTriangleStrip(points, vertexCount, textureBound);
     }
 
     /* For quick conditional testing and setting breakpoints in places where OpenGL calls have yet to be removed */

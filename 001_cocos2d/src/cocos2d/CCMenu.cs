@@ -286,6 +286,11 @@ namespace cocos2d
 	{
 		protected CCNode normalImage_, selectedImage_, disabledImage_;
 
+		public static CCMenuItemSprite itemFromNormalSprite(CCSprite normalSprite, CCSprite selectedSprite, object target, SEL selector)
+		{
+			return itemFromNormalSprite(normalSprite, selectedSprite, null, target, selector);
+		}
+
 		public static CCMenuItemSprite itemFromNormalSprite(CCSprite normalSprite, CCSprite selectedSprite, CCSprite disabledSprite, object target, SEL selector)
 		{
 			return (CCMenuItemSprite)new CCMenuItemSprite().initFromNormalSprite(normalSprite, selectedSprite, disabledSprite, target, selector);

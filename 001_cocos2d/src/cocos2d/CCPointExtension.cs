@@ -20,6 +20,10 @@ namespace cocos2d
 		/// All fields default, giving (0,0).
 		/// </summary>
 		public static CGPoint Zero = new CGPoint ();
+		public static CGPoint CGPointMake(float x, float y) { return new CGPoint(x, y); }
+		public float X { get { return x; } }
+		public float Y { get { return y; } }
+		public CGPoint AsCGP() { return this; }
 	}
 	
 	[DebuggerStepThrough]
@@ -33,6 +37,7 @@ namespace cocos2d
 		public CGSize(Vector2 size) {width=size.X;height=size.Y;}
 		public CGSize(Microsoft.Xna.Framework.Vector2 size) {width=size.X;height=size.Y;}
 		public static CGSize Zero = new CGSize ();
+		public static CGSize CGSizeMake(float w, float h) { return new CGSize(w, h); }
 	}
 	
 	[DebuggerDisplay("{origin.x}, {origin.y} size={size.width}, {size.height}")]
@@ -49,6 +54,11 @@ namespace cocos2d
 		}
 		
 		public static CGRect Zero = new CGRect();
+		public static CGRect CGRectMake(float x, float y, float w, float h) { return new CGRect(x, y, w, h); }
+		/// <summary>
+		/// Points are pixels here (content scale 1), so the rect is returned as is.
+		/// </summary>
+		public CGRect CC_RECT_POINTS_TO_PIXELS() { return this; }
 		
 	}
 	

@@ -142,13 +142,6 @@ namespace Cocos2D
         ccBlendFunc blendFunc();
     };
 
-    /// <summary>
-    /// Marks a delegate that gets whole touch sets (see CCStandardTouchDelegate_optional).
-    /// </summary>
-    public interface CCStandardTouchDelegate
-    {
-    }
-
     public interface CCTargetedTouchDelegate
     {
        /// <summary>
