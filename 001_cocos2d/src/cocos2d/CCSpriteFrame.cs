@@ -86,10 +86,8 @@ namespace cocos2d
 			foreach (string name in frames.Keys)
 			{
 				NSDictionary f = (NSDictionary)frames.valueForKey(name);
-				object r = f.valueForKey("rotated");
-				bool rotated = r is bool ? (bool)r : r != null && Convert.ToBoolean(r);
 				spriteFrames_[name] = new CCSpriteFrame().initWithTexture(texture,
-					CGRectFromString((string)f.valueForKey("frame")), rotated,
+					CGRectFromString((string)f.valueForKey("frame")), f.valueForKey("rotated").boolValue(),
 					CGPointFromString((string)f.valueForKey("offset")),
 					CGSizeFromString((string)f.valueForKey("sourceSize")), scale);
 			}
