@@ -1,0 +1,9 @@
+namespace Cocos2D
+{
+    public enum CCLabelBMFontMultilineAlignment
+    {
+        LeftAlignment,
+        CenterAlignment,
+        RightAlignment,
+    }
+}
