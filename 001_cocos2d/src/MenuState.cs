@@ -7,4 +7,10 @@ public enum MenuState
     kMenuStateTrackingTouch = 1,
     kCCMenuStateTrackingTouch = 1,
     kCCMenuStateWaiting = 0,
+    MENU_STATE_WAITING = 0,
+    MENU_STATE_TRACKING_TOUCH = 1,
+    /// <summary>
+    /// A touch that began on no item.
+    /// </summary>
+    kMenuStateTouchedEmpty = 2,
 }

@@ -6,4 +6,7 @@ public enum NSComparisonResult
     NSOrderedSame = 0,
     NSOrderedAscending = -1,
     NSOrderedDescending = 1,
+    OrderedAscending = -1,
+    OrderedSame = 0,
+    OrderedDescending = 1,
 }
