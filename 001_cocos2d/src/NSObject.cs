@@ -105,6 +105,10 @@ public class NSObject : id
     {
         return global.cocos2dVersion();
     }
+    public static CGPoint ccp(float x, float y)
+    {
+        return new CGPoint(x, y);
+    }
     public static float ccpLength(CGPoint v)
     {
         return StdC.sqrtf(v.x * v.x + v.y * v.y);

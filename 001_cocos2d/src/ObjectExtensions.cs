@@ -78,6 +78,8 @@ public static class ObjectExtensions
     public static T init<T>(this T o) { return o; }
     public static void release<T>(this T o) { }
     public static T retain<T>(this T o) { return o; }
+    public static T retain<T>(this object o) { return (T)o; }
+    public static T retain<T>(this object o, T value) { return value; }
     public static T autorelease<T>(this T o) { return o; }
     /// <summary>
     /// Only NSCopying types make a real copy. The generic copyWithZone below returns the same

@@ -12,6 +12,12 @@ namespace cocos2d
 		private List<string> buttons;
 		private bool reversedCancelButton;
 		
+		public new UIAlertView init()
+		{
+			base.init();
+			return this;
+		}
+
 		#region WP8 Only AlertView (While UIKit uses AlertView pattern where ow we provide similar functionality with shorthand)
 		public UIAlertView initWithTitle(string title, string message, UIAlertViewDelegate @delegate, string cancelButtonTitle, params string[] otherButtonTitles)
 		{
