@@ -1,9 +1,0 @@
-namespace Cocos2D
-{
-    public enum CCLabelBMFontMultilineAlignment
-    {
-        LeftAlignment,
-        CenterAlignment,
-        RightAlignment,
-    }
-}
