@@ -30,6 +30,7 @@ namespace cocos2d
 		public virtual object initWithTexture(CCTexture2D tex, uint capacity)
 		{
 			base.init();
+			children_ = new NSMutableArray<CCNode>();	// a batch node always has its child list
 			textureAtlas_ = new CCTextureAtlas().initWithTexture(tex, capacity == 0 ? kDefaultCapacity : capacity);
 			return this;
 		}
