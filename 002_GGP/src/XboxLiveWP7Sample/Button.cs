@@ -4,10 +4,10 @@ using Microsoft.Xna.Framework.Input.Touch;
 namespace XboxLiveWP7Sample
 {
     /// <summary>
-    /// A text button for the Xbox LIVE screens: a touch pressed inside its rectangle latches it,
-    /// and releasing inside clicks it.
+    /// A text button for the Xbox LIVE screens: a touch pressed inside its rectangle holds it, and
+    /// releasing inside clicks it.
     /// </summary>
-    public class Button
+    public class Button : UIElement
     {
         public delegate void ClickEventHandler(object sender);
         public event ClickEventHandler OnClick;
@@ -16,9 +16,6 @@ namespace XboxLiveWP7Sample
         private string text;
         private bool pressed;
 
-        public SharpDX.Vector2 Position;
-        public SharpDX.Vector2 Size;
-        public bool IsVisible = true;
         /// <summary>
         /// Drawn highlighted while set, as the button of the shown board.
         /// </summary>
@@ -66,7 +63,7 @@ namespace XboxLiveWP7Sample
         /// <summary>
         /// Draws the text centred in the rectangle, in its own batch.
         /// </summary>
-        public void Draw(SpriteBatch spriteBatch)
+        public override void Draw(SpriteBatch spriteBatch)
         {
             if (!IsVisible)
             {
