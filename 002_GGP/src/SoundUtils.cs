@@ -196,6 +196,7 @@ public class SoundUtils : NSObject
     /// can cancel the running fade.
     /// </summary>
     const int MUSIC_FADE_TAG = 647382;
+    public const string kEffectClick = "click", kEffectClickIn = "clickIn", kEffectClickOut = "clickOut";
     protected NSMutableDictionary _effectTimestamps;
     protected string _currentMusicFile;
     protected string _musicScheduledToPlay;
