@@ -105,6 +105,10 @@ public class NSObject : id
     {
         return global.cocos2dVersion();
     }
+    public static CGPoint ccp(float x, float y)
+    {
+        return new CGPoint(x, y);
+    }
     public static float ccpLength(CGPoint v)
     {
         return StdC.sqrtf(v.x * v.x + v.y * v.y);
@@ -717,6 +721,22 @@ public class NSObject : id
     public static void LoadLocalizedResources(string resourcesName, Assembly assembly)
     {
         NSObject.resourceMan = new LegacyResourceManager(resourcesName, assembly);
+    }
+    /// <summary>
+    /// An override set by SetStringOverride wins; a key with no translation comes back as itself.
+    /// </summary>
+    public static string NSLocalizedString(string key, string comment)
+    {
+        string text;
+        if (NSObject.stringOverrides.TryGetValue(key, out text))
+        {
+            return text;
+        }
+        if (NSObject.resourceMan == null)
+        {
+            NSObject.resourceMan = new LegacyResourceManager(null, null);
+        }
+        return NSObject.resourceMan.GetString(key, NSObject.culture) ?? key;
     }
     public static void SetStringOverride(string text, string overrideText)
     {
