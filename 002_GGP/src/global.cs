@@ -10,6 +10,7 @@ using SharpDX.Toolkit;
 
 public static class @global
 {
+    public static string cocos2dVersion() { return "cocos2d v0.99.5"; }
 	#region Constants
 
     /// <summary>
@@ -112,6 +113,7 @@ public static class @global
     }
 
 	public const float MENU_TRANSITION_DURATION = 0.5f; 	// 0.5f normal
+	public const float FRAME_FLICKER_DURATION = 0.05f;
 	public const int NUM_RAYS = 8;
     public const float FADE_MUSIC_DURATION = 0.4f;
 	public const int Tag_Text = 1;
