@@ -104,6 +104,7 @@ public enum CoinValue
 /// </summary>
 public static class CollisionCategory
 {
+    public const int Category_Tower = 1;
     public const int Category_Coin = 8;
     public const int Category_Everything = 0xFFFF;
 }

@@ -45,6 +45,29 @@ namespace cocos2d
 		public void setBlendFunc(ccBlendFunc blendFunc) { blendFunc_ = blendFunc; }
 
 		/// <summary>
+		/// Every sprite below the batch node, in drawing order (lowest z first).
+		/// </summary>
+		public NSMutableArray<CCSprite> Descendants { get { return descendants(); } }
+		public NSMutableArray<CCSprite> descendants()
+		{
+			NSMutableArray<CCSprite> list = new NSMutableArray<CCSprite>();
+			addDescendants(this, list);
+			return list;
+		}
+
+		static void addDescendants(CCNode node, NSMutableArray<CCSprite> list)
+		{
+			if (node.Children == null)
+				return;
+			foreach (CCNode child in node.Children)
+			{
+				if (child is CCSprite)
+					list.addObject((CCSprite)child);
+				addDescendants(child, list);
+			}
+		}
+
+		/// <summary>
 		/// Children are drawn by draw(), not visited one by one.
 		/// </summary>
 		public override void visit()
