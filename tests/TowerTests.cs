@@ -1,3 +1,5 @@
+using Box2D;
+using cocos2d;
 using Microsoft.Xna.Framework;
 using Xunit;
 
