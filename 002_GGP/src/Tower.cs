@@ -262,13 +262,15 @@ public class Tower : PhysicsObject
 	/// </summary>
 	public virtual CGPoint createVisualsWithTerminatorDesc(VisualDescriptor terminatorDesc, AreaDescriptor areaDesc, PlatformDescriptor platformDesc)
 	{
-		CGPoint pos = new CGPoint(getLeftBound(), getUpBound());
+		// The size, not getRightBound: a DynamicTower's right bound comes from these visuals.
+		float right = Position.x + ContentSize.width;
+		CGPoint pos = new CGPoint(Position.x, getUpBound());
 		pos.x += createTerminatorFromDesc(terminatorDesc, pos, (TowerDepth)899, false) * @global.AUTL();
 
 		float columnWidth = (areaDesc.ArtUnitSize.width + terminatorDesc.ArtUnitSize.width) * @global.AUTL();
 		do
 		{
-			pos.x = System.Math.Min(pos.x, getRightBound() - columnWidth);
+			pos.x = System.Math.Min(pos.x, right - columnWidth);
 			CGPoint platformPos = pos;
 			pos.x += createAreaFromDesc(areaDesc, pos, (TowerDepth)(899 - _visualDepth), 0, false) * @global.AUTL();
 			pos.x += createTerminatorFromDesc(terminatorDesc, pos, (TowerDepth)(899 - _visualDepth - 1), false) * @global.AUTL();
@@ -278,7 +280,7 @@ public class Tower : PhysicsObject
 
 			_visualDepth += 2;
 		}
-		while (pos.x < getRightBound());
+		while (pos.x < right);
 
 		return pos;
 	}
@@ -291,7 +293,7 @@ public class Tower : PhysicsObject
 	{
 		float width = desc.ArtUnitSize.width * @global.AUTL();
 		float rowHeight = desc.ArtUnitSize.height * @global.AUTL();
-		for (float y = pos.y; y > getDownBound(); y -= rowHeight)
+		for (float y = pos.y; y > Position.y; y -= rowHeight)
 		{
 			addVisual(desc.ImgName + ".png", new CGPoint(pos.x + width * 0.5f, y - rowHeight * 0.5f), (int)depth);
 		}
@@ -305,7 +307,7 @@ public class Tower : PhysicsObject
 	{
 		float units = width > 0 ? width : desc.ArtUnitSize.width;
 		float rowHeight = desc.ArtUnitSize.height * @global.AUTL();
-		for (float y = pos.y; y > getDownBound(); y -= rowHeight)
+		for (float y = pos.y; y > Position.y; y -= rowHeight)
 		{
 			addStretchedVisual(desc.ImgName, pos.x, units * @global.AUTL(), y - rowHeight * 0.5f, (int)depth, false);
 		}
@@ -388,11 +390,11 @@ public class Tower : PhysicsObject
 	public void prepareTypeSpecificStuff()
 	{
 		float y = getUpBound();
-		_midGlow = addVisual("EletrocutionBaseCenter.png", new CGPoint(getLeftBound() - @global.GUTL(), y), 1500);
+		_midGlow = addVisual("EletrocutionBaseCenter.png", new CGPoint(Position.x - @global.GUTL(), y), 1500);
 		_midGlow.AnchorPoint = new CGPoint(0, 0.5f);
 		_midGlow.ScaleX = (ContentSize.width + 2 * @global.GUTL()) / _midGlow.ContentSize.width;
 		_leftGlow = addVisual("EletrocutionBaseLeft.png", new CGPoint(_midGlow.Position.x - @global.GUTL() * 0.5f, y), 1500);
-		_rightGlow = addVisual("EletrocutionBaseRight.png", new CGPoint(getRightBound() + @global.GUTL() * 1.5f, y), 1500);
+		_rightGlow = addVisual("EletrocutionBaseRight.png", new CGPoint(Position.x + ContentSize.width + @global.GUTL() * 1.5f, y), 1500);
 		_liftHazardRight = addVisual("LiftHazardOFFSprite.png", new CGPoint(_rightGlow.Position.x - 28 * @global.IPTL(), y + 10 * @global.IPTL()), 1501);
 		_leftGlow.Visible = _midGlow.Visible = _rightGlow.Visible = _liftHazardRight.Visible = false;
 
