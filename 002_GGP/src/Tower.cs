@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 
 /// <summary>
-/// A tower: a static body from its bottom up to its lift, the lift itself (a Platform it owns) and
+/// A tower: a static sensor from its bottom up to its lift, the lift itself (a Platform it owns) and
 /// its art in one batch node, built from the theme's tower descriptor. Electrified towers place
 /// their tiles on the lift and keep a red area around them; normal (plugged) towers show the
 /// perfect landing window.
@@ -51,16 +51,15 @@ public class Tower : PhysicsObject
 			bodyDef.type = b2BodyType.b2_staticBody;
 			bodyDef.position = new Vector2(@global.LOCAL_TO_METER(pos.x), @global.LOCAL_TO_METER(pos.y));
 
-			// The box fills the tower below the lift; the body origin is the bottom-left corner, as
-			// DynamicTower moves it.
+			// A sensor filling the tower below the lift; the body origin is the bottom-left corner,
+			// as DynamicTower moves it. Only the lift carries the player.
 			float hx = @global.LOCAL_TO_METER(width * 0.5f);
 			float hy = @global.LOCAL_TO_METER((height - @global.PLATFORM_HEIGHT) * 0.5f);
 			b2PolygonShape shape = new b2PolygonShape();
 			shape.SetAsBox(hx, hy, new Vector2(hx, hy), 0.0f);
 			b2FixtureDef fixtureDef = new b2FixtureDef();
 			fixtureDef.shape = shape;
-			fixtureDef.density = _density;
-			fixtureDef.friction = _friction;
+			fixtureDef.isSensor = true;
 
 			body_ = world.CreateBody(bodyDef);
 			body_.CreateFixture(fixtureDef);
@@ -158,6 +157,29 @@ public class Tower : PhysicsObject
 		if (_midGlow != null)
 		{
 			_leftGlow.Visible = _midGlow.Visible = _rightGlow.Visible = _liftHazardRight.Visible = raised;
+		}
+	}
+
+	public override bool isListenningToContacts()
+	{
+		return true;
+	}
+
+	/// <summary>
+	/// A player touching the tower itself, not its lift, has missed the lift and falls to die; the
+	/// lift then ignores them.
+	/// </summary>
+	public override void addContact(RealB2Contact contact)
+	{
+		base.addContact(contact);
+
+		if (contact.TargetObj is Player)
+		{
+			Player player = (Player)contact.TargetObj;
+			if (contact.TargetFixture != player.Magnet && player.canDie())
+			{
+				player.changePlayerStateTo(PlayerState.kPlayerFallingToDie);
+			}
 		}
 	}
 
