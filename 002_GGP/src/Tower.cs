@@ -52,7 +52,8 @@ public class Tower : PhysicsObject
 			bodyDef.position = new Vector2(@global.LOCAL_TO_METER(pos.x), @global.LOCAL_TO_METER(pos.y));
 
 			// A sensor filling the tower below the lift; the body origin is the bottom-left corner,
-			// as DynamicTower moves it. Only the lift carries the player.
+			// as DynamicTower moves it. Only the lift carries the player: one who misses it falls
+			// through, below the screen.
 			float hx = @global.LOCAL_TO_METER(width * 0.5f);
 			float hy = @global.LOCAL_TO_METER((height - @global.PLATFORM_HEIGHT) * 0.5f);
 			b2PolygonShape shape = new b2PolygonShape();
@@ -157,29 +158,6 @@ public class Tower : PhysicsObject
 		if (_midGlow != null)
 		{
 			_leftGlow.Visible = _midGlow.Visible = _rightGlow.Visible = _liftHazardRight.Visible = raised;
-		}
-	}
-
-	public override bool isListenningToContacts()
-	{
-		return true;
-	}
-
-	/// <summary>
-	/// A player touching the tower itself, not its lift, has missed the lift and falls to die; the
-	/// lift then ignores them.
-	/// </summary>
-	public override void addContact(RealB2Contact contact)
-	{
-		base.addContact(contact);
-
-		if (contact.TargetObj is Player)
-		{
-			Player player = (Player)contact.TargetObj;
-			if (contact.TargetFixture != player.Magnet && player.canDie())
-			{
-				player.changePlayerStateTo(PlayerState.kPlayerFallingToDie);
-			}
 		}
 	}
 
