@@ -51,7 +51,7 @@ public class GameHUD : CCNode, DefeatPopupDelegate
     /// </summary>
     public   ExternalSpriteButtonMenuItem createButton (int index, CGPoint position, CGSize size) 
     {
-		var button = ExternalSpriteButtonMenuItem.externalSpriteButtonMI( CCSprite.spriteWithSpriteFrameName("HudPauseButton.png"), this, new SEL("buttonClicked"));
+		var button = (ExternalSpriteButtonMenuItem)ExternalSpriteButtonMenuItem.externalSpriteButtonMI( CCSprite.spriteWithSpriteFrameName("HudPauseButton.png"), this, new SEL("buttonClicked"));
 		button.Position = position;
 		button.DrawArea = global.DRAW_AREAS;
 		button.setIsEnabled(false);

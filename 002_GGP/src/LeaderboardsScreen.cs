@@ -10,6 +10,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using XboxLiveWP7Sample;
 using Vector2 = SharpDX.Vector2;
+using SpriteBatch = Microsoft.Xna.Framework.Graphics.SpriteBatch;
+using SpriteFont = Microsoft.Xna.Framework.Graphics.SpriteFont;
+using Texture2D = Microsoft.Xna.Framework.Graphics.Texture2D;
 
 public class LeaderboardsScreen : XboxLiveScreen
 {

@@ -480,7 +480,7 @@ public class OptionsMenu : MenuScene
 	public void goToMainMenu()
 	{
 		// This resets the selection to the kGuy suit before returning to the main menu.
-		Savegame.sharedSavegame().SuitId = (uint)SuitId.kGuy;
+		Savegame.sharedSavegame().SuitId = (int)SuitId.kGuy;
 		Utils.notifySuitSelection(SuitId.kGuy);
 		Manager.sharedManager().MenuMaster.switchToMainMenuWithOrientation(MenuMovementOrientation.kMenuMovementLeftToRight);
 

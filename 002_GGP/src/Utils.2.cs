@@ -985,14 +985,14 @@ public partial class Utils : NSObject
 	/// Text is only ever scaled down, never up. The label is left alone when it already fits or
 	/// when its width is zero.
 	/// </summary>
-	public static void FitTextToWidth(CCLabel text, float width)
+	public static void FitTextToWidth(CCNode text, float width)
 	{
 		float scale = width / text.ContentSize.width;
 		if(scale > 0 && scale < 1)
 			text.Scale = scale;
 	}
 	
-	public static void FitTextWidth(CCLabel text, CCNode container, float margin)
+	public static void FitTextWidth(CCNode text, CCNode container, float margin)
 	{
 		// The margin applies to both sides and is converted to local units first, so a margin of
 		// 55 removes 110 local units from the width before scaling.

@@ -183,7 +183,7 @@ namespace SolteLix
         public void createPodAnimation()
         {
           
-            _podAnim = RENRETIXAnimationNode.renretixAnimationNodeWithAnimationName(
+            _podAnim = (RENRETIXAnimationNode)RENRETIXAnimationNode.renretixAnimationNodeWithAnimationName(
                 Utils.sharedResourcePath("scanMachine.renretix"));
             _podAnim.Texture = ((ImageResource)ResourceManager.sharedResourceManager().getResource("Pod")).Texture;
             _podAnim.Delegate = this;

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Resources;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using SharpDX.Xna.Framework.Graphics;
 using Microsoft.Phone.Marketplace;
 
 public class TestFlight {
