@@ -1,3 +1,4 @@
+using cocos2d;
 using Xunit;
 
 public class MissionTests

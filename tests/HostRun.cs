@@ -1,0 +1,29 @@
+using System.Diagnostics;
+using System.IO;
+
+// Runs the README's start (the host program) in its own process and home folder, with typed input.
+static class HostRun
+{
+	public static string NewHome()
+	{
+		return Directory.CreateTempSubdirectory("home").FullName;
+	}
+
+	public static string Run(string input, string home = null)
+	{
+		home = home ?? NewHome();
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(System.AppContext.BaseDirectory, "Host.dll"));
+		start.RedirectStandardInput = start.RedirectStandardOutput = start.RedirectStandardError = true;
+		start.Environment["HOME"] = home;
+		start.Environment["XDG_DATA_HOME"] = Path.Combine(home, "data");
+		using (Process host = Process.Start(start))
+		{
+			host.StandardInput.Write(input);
+			host.StandardInput.Close();
+			var error = host.StandardError.ReadToEndAsync();
+			string output = host.StandardOutput.ReadToEnd();
+			host.WaitForExit();
+			return output + error.Result;
+		}
+	}
+}
