@@ -168,7 +168,7 @@ public class ParallaxLayer : CCNode, ParallaxItem {
                 var count = (NSNumber)dictionary.objectForKey("count");
                 for(int i = 0; i < count.intValue(); i++)
                 {
-                    var spr = (ParallaxSprite) CCSprite.spriteWithSpriteFrame(pFrame);
+                    var spr = (ParallaxSprite)new ParallaxSprite().initWithSpriteFrame(pFrame);
                     spr.AnchorPoint = CGPoint.Zero;
                     spr.Position = new CGPoint((spr.width()-1) * i, 0);
                     _batchNode.addChild(spr, 0);

@@ -189,9 +189,9 @@ public class RENRETIXAnimationNode : CCNode, CCSchedulerUpdatable {
             return;
 
         glColor4f(1,1,1,1);
-        // Texture coordinate state is disabled while drawing and enabled again at the end; an
+        // The colour array is disabled (glColor4f gives the colour) while drawing and enabled again at the end; an
         // early return between these would leave it off.
-        glDisableClientState(GlDefines.GL_TEXTURE_COORD_ARRAY);
+        glDisableClientState(GlDefines.GL_COLOR_ARRAY);
         
         renretix_layout layout = _currentRENRETIXAnimation.Layout;
         
@@ -211,7 +211,7 @@ public class RENRETIXAnimationNode : CCNode, CCSchedulerUpdatable {
             makeDrawCallR(i);
         }
       
-        glEnableClientState(GlDefines.GL_TEXTURE_COORD_ARRAY);
+        glEnableClientState(GlDefines.GL_COLOR_ARRAY);
     }
 
     public void update(float dt)

@@ -107,7 +107,7 @@ namespace SolteLix
 
         public void activateMenu(MenuScene menu, float delay)
         {
-            _activeMenu.removeFromParentAndCleanup(false);
+            _activeMenu?.removeFromParentAndCleanup(false);
             _activeMenu = menu;
             base.addChild(_activeMenu);
             
