@@ -135,7 +135,8 @@ public static class ObjectRTTID
 
     /// <summary>
     /// Picks the overload taking as many arguments as given; failing that, one taking fewer (the
-    /// rest are dropped) or more (the rest are null or zero). A null args is one nil argument.
+    /// rest are dropped) or more (the rest are null or zero). A null args is one nil argument. A
+    /// selector without colons names the overload without arguments where there is one.
     /// </summary>
     public static object performSelector(object obj, SEL sel, params object[] args)
     {
@@ -151,6 +152,7 @@ public static class ObjectRTTID
             for (int i = 0; i < n && ok; i++) ok = fits(args[i], ps[i].ParameterType);
             if (!ok) continue;
             int score = ps.Length == args.Length ? 0 : ps.Length < args.Length ? args.Length - ps.Length : 100 + ps.Length - args.Length;
+            if (ps.Length == 0 && sel.FullName.IndexOf(':') < 0) score = -1;
             if (score < bestScore) { best = m; bestScore = score; }
         }
         if (best == null) throw new MissingMethodException(obj.GetType().Name, sel.FullName);
