@@ -48,9 +48,9 @@ namespace Cocos2D
 
         static void insert<T>(List<T> list, T handler) where T : CCTouchHandler
         {
-            // Equal priorities keep the order they were added in.
+            // Among equal priorities the one added last goes first, as in cocos2d.
             int i = 0;
-            while (i < list.Count && list[i].priority <= handler.priority) i++;
+            while (i < list.Count && list[i].priority < handler.priority) i++;
             list.Insert(i, handler);
         }
 
