@@ -1,0 +1,113 @@
+using System;
+using System.Text.RegularExpressions;
+using Cocos2D;
+using Microsoft.Xna.Framework.GamerServices;
+using SharpDX.Xna.Framework.GamerServices;
+using Xunit;
+
+public class OptionsJobsTests
+{
+	// Main menu: Options, Play; in trial the bottom button buys the full game, the top one is achievements.
+	const string Start = "wait 6\n", Options = "tap 1100 422\nwait 3\n", Achievements = "tap 947 30\nwait 2\n";
+
+	static int CreditsY(string screen, int index)
+	{
+		return int.Parse(Regex.Matches(screen, "CCLabelTTF \\(\\d+,(-?\\d+)\\)  \"- Credits -\"")[index].Groups[1].Value);
+	}
+
+	[Fact]
+	public void OptionsTogglesAreKeptAndItsScreensGoBack()
+	{
+		string home = HostRun.NewHome();
+		// Sound and music off, drag the credits down, then the back button.
+		string run = HostRun.Run(Start + Options + "tap 1113 195\nwait 1\ntap 1113 305\nwait 1\nscreen\ndown 640 300\nmove 640 400\nmove 640 500\nscreen\n"
+			+ "up 640 500\ntap 144 711\nwait 3\nscreen\nquit\n", home);
+		string[] screens = run.Split("CCScene (640,384)");
+		Assert.Equal(2, Regex.Matches(screens[1], "OptionsMenuDisable.png").Count);
+		Assert.Equal(CreditsY(screens[1], 0) + 200, CreditsY(screens[2], 0));
+		Assert.Contains("MainMenu (", screens[3]);
+		Assert.DoesNotContain("Exception", run);
+
+		// A restart finds both off; Back leaves options, then the app.
+		run = HostRun.Run(Start + Options + "screen\nback\nwait 3\nscreen\nback\n", home);
+		screens = run.Split("CCScene (640,384)");
+		Assert.Equal(2, Regex.Matches(screens[1], "OptionsMenuDisable.png").Count);
+		Assert.Contains("MainMenu (", screens[2]);
+		Assert.EndsWith("back: the app exits\n", run);
+	}
+
+	[Fact]
+	public void TutorialReplayStartsTheTutorialRun()
+	{
+		string run = HostRun.Run(Start + Options + "tap 1100 545\nwait 6\nscreen\nquit\n");
+		Assert.Contains("GameLayer (", run);
+		Assert.Contains("TutorialScreen (", run);
+		Assert.DoesNotContain("Exception", run);
+	}
+
+	[Fact]
+	public void TrialUpsellClosesWithLaterOrBackAndBuyNowOpensTheStore()
+	{
+		string run = HostRun.Run(Start + Achievements + "screen\ntap 475 569\nwait 2\nscreen\n" + Achievements + "back\nwait 2\nscreen\n"
+			+ Achievements + "tap 805 569\nwait 2\nscreen\nquit\n");
+		string[] screens = run.Split("CCScene (640,384)");
+		Assert.Contains("LitePromotinalScreen (", screens[1]);
+		Assert.Contains("\"Get Full Version Now!\"", screens[1]);
+		Assert.DoesNotContain("Marketplace", screens[0] + screens[1] + screens[2]);
+		for (int i = 2; i <= 4; i++)
+		{
+			Assert.Contains("MainMenu (", screens[i]);
+			Assert.DoesNotContain("LitePromotinalScreen", screens[i]);
+		}
+		Assert.Contains("Marketplace: the store page opened.", screens[3]);
+		Assert.DoesNotContain("Exception", run);
+	}
+
+	[Fact]
+	public void TrialLeaderboardsButtonOpensTheStore()
+	{
+		string run = HostRun.Run(Start + "screen\ntap 486 740\nwait 2\nscreen\nquit\n");
+		string[] screens = run.Split("CCScene (640,384)");
+		Assert.Contains("\"Buy Full Game\"", screens[1]);
+		Assert.Contains("Marketplace: the store page opened.", screens[1]);
+		Assert.Contains("MainMenu (", screens[2]);
+	}
+
+	[Fact]
+	public void ChosenSuitSurvivesARestart()
+	{
+		string home = HostRun.NewHome();
+		string first = HostRun.Run(Start + "screen\ntap 250 601\nwait 2\nquit\n", home);
+		Assert.DoesNotContain("\"400\"", first);
+		string second = HostRun.Run(Start + "screen\nquit\n", home);
+		Assert.Contains("\"400\"", second);
+	}
+
+	[Fact]
+	public void PurchasesAreRefusedInTrialOnly()
+	{
+		// The purchase results go through the main-thread queue; the menu reload on a licence change too.
+		try { new XnaTaskQueue(null); } catch (InvalidOperationException) { }
+		new XBoxLIVE().Initialize(null);
+		if (DLCFramework.DLCManager.Instance == null)
+			new MyDLCManager(null);
+		try
+		{
+			Guide.IsTrialMode = false;
+			Utils.notifyCheckForPurchase();
+			PurchaseCenter.LastPurchaseError = null;
+			PurchaseCenter.sharedPurchaseCenter().purchaseProduct("coinpack0001", null);
+			Assert.NotEqual("SKErrorPaymentNotAllowed", PurchaseCenter.LastPurchaseError);
+
+			Guide.IsTrialMode = true;
+			Utils.notifyCheckForPurchase();
+			PurchaseCenter.LastPurchaseError = null;
+			PurchaseCenter.sharedPurchaseCenter().purchaseProduct("coinpack0001", null);
+			Assert.Equal("SKErrorPaymentNotAllowed", PurchaseCenter.LastPurchaseError);
+		}
+		finally
+		{
+			Guide.IsTrialMode = true;
+		}
+	}
+}
