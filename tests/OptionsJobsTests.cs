@@ -1,5 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
+using cocos2d;
 using Cocos2D;
 using Microsoft.Xna.Framework.GamerServices;
 using SharpDX.Xna.Framework.GamerServices;
@@ -34,6 +35,21 @@ public class OptionsJobsTests
 		Assert.Equal(2, Regex.Matches(screens[1], "OptionsMenuDisable.png").Count);
 		Assert.Contains("MainMenu (", screens[2]);
 		Assert.EndsWith("back: the app exits\n", run);
+	}
+
+	[Fact]
+	public void TheTogglesSetTheEngineVolumes()
+	{
+		SoundUtils sound = SoundUtils.sharedSoundUtils();
+		sound.SoundEnabled = false;
+		sound.MusicEnabled = false;
+		Assert.Equal(0f, SimpleAudioEngine.sharedEngine().EffectsVolume);
+		Assert.Equal(0f, SimpleAudioEngine.sharedEngine().BackgroundMusicVolume);
+		Assert.False(Savegame.sharedSavegame().IsSoundEnabled || Savegame.sharedSavegame().IsMusicEnabled);
+		sound.SoundEnabled = true;
+		sound.MusicEnabled = true;
+		Assert.Equal(1f, SimpleAudioEngine.sharedEngine().EffectsVolume);
+		Assert.Equal(1f, SimpleAudioEngine.sharedEngine().BackgroundMusicVolume);
 	}
 
 	[Fact]
