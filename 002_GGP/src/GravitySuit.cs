@@ -46,7 +46,8 @@ public class GravitySuit : CCNode, RENRETIXAnimationProtocol, CCSchedulerUpdatab
 	{
 		this.removeFromParentAndCleanup(true);
 		
-		_suitAnimNode.removeFromParentAndCleanup(true);
+		// Removing this node from its parent deallocates it, which already ran this.
+		if (_suitAnimNode != null) _suitAnimNode.removeFromParentAndCleanup(true);
 		
 		// Balances the retain in init. Call prepareDeletion only once, since dealloc also calls
 		// it.

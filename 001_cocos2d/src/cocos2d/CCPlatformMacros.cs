@@ -178,7 +178,8 @@ namespace cocos2d
         // -(NSString*)lastPathComponent;
         public static string lastPathComponent(this string a)
         {
-            return Path.GetFileName(a);
+            // Package paths use '\' (as on the phone) whatever the host's separator.
+            return Path.GetFileName(a.Replace('\\', '/'));
         }
 
         // -(NSArray*)pathComponents;

@@ -1,0 +1,63 @@
+using cocos2d;
+using Cocos2D;
+using Framework2D;
+
+// The game's singletons (director, scheduler, notification centre, managers) are shared: one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+// A running game layer started the way a run starts (level loaded with no entities, then startGame and
+// resetGame), without the host: a device and the content folder, the director's view, the global
+// resources (all but the Game Center popup), the consumables, the standard level's tracks.
+static class GameWorld
+{
+	static Microsoft.Xna.Framework.Game game;
+	static GameLayer running;
+
+	public static GameLayer New()
+	{
+		if (game == null)
+		{
+			game = new Microsoft.Xna.Framework.Game();
+			new XnaTaskQueue(game);
+			game.Content.RootDirectory = "Content";
+			XNAGlue.Init(new SharpDX.Toolkit.Graphics.GraphicsDevice(480, 800), game.Content);
+			ccMacros.CC_DIRECTOR_INIT();
+			Utils.initResourceManager();
+			ResourceGroup all = (ResourceGroup)ResourceManager.sharedResourceManager().getResource("GlobalState_IOS");
+			foreach (string name in (NSArray)all.Info.Parameters.objectForKey("resources"))
+			{
+				Resource res = ResourceManager.sharedResourceManager().getResource(name);
+				if (name == "achievementPopup")
+					continue;
+				res.incRefCount();
+				while (!res.processStateChange()) { }
+			}
+			Manager.sharedManager().initConsumablesManager();
+			GlobalVariables.sharedGlobalVariables().readConfigurationWithDifficultyFile("standard_d.plist", "standard_w.plist");
+		}
+		if (running != null)
+			running.onExit();
+		Savegame.sharedSavegame().ShowedTutorial = true;
+		running = (GameLayer)new GameLayer().initGameScene();
+		running.readFromDictionary(NSDictionary.dictionaryWithObject(NSDictionary.dictionary(), "Layers"));
+		running.levelLoadComplete();
+		running.onEnter();
+		return running;
+	}
+
+	// A tower as GameLayer.createTower builds one: x and sizes in local units.
+	public static Tower Tower(float x, float width, float height)
+	{
+		Tower tower = (Tower)new Tower().initWithWorld(running.World, new CGPoint(x, 0f), width, height, running);
+		tower.registerPlatform();
+		running.registerPhysicsObject(tower);
+		return tower;
+	}
+
+	// Frames of 1/60 s, as the director runs them.
+	public static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++)
+			CCScheduler.sharedScheduler().tick(1 / 60f);
+	}
+}
