@@ -7,7 +7,7 @@ using Framework2D;
 
 // A running game layer started the way a run starts (level loaded with no entities, then startGame and
 // resetGame), without the host: a device and the content folder, the director's view, the global
-// resources (all but the Game Center popup), the consumables, the standard level's tracks.
+// resources (all but the Game Center popup), the consumables, the standard level's tracks read as a run reads them.
 static class GameWorld
 {
 	static Microsoft.Xna.Framework.Game game;
@@ -33,7 +33,10 @@ static class GameWorld
 				while (!res.processStateChange()) { }
 			}
 			Manager.sharedManager().initConsumablesManager();
-			GlobalVariables.sharedGlobalVariables().readConfigurationWithDifficultyFile("standard_d.plist", "standard_w.plist");
+			// As MenuManager.initPlayMenu: the level file's path names the game layer, then its tracks load.
+			GameLayer level = (GameLayer)new GameLayer().initGameScene();
+			level.readFile(CCFileUtils.fullPathFromRelativePath("standard.plist"));
+			GlobalVariables.sharedGlobalVariables().readConfigurationForLevelFile();
 		}
 		if (running != null)
 			running.onExit();
