@@ -38,14 +38,21 @@ static class GameWorld
 			level.readFile(CCFileUtils.fullPathFromRelativePath("standard.plist"));
 			GlobalVariables.sharedGlobalVariables().readConfigurationForLevelFile();
 		}
-		if (running != null)
-			running.onExit();
+		End();
 		Savegame.sharedSavegame().ShowedTutorial = true;
 		running = (GameLayer)new GameLayer().initGameScene();
 		running.readFromDictionary(NSDictionary.dictionaryWithObject(NSDictionary.dictionary(), "Layers"));
 		running.levelLoadComplete();
 		running.onEnter();
 		return running;
+	}
+
+	// Takes the layer off the stage: its tick and its nodes' updates stop.
+	public static void End()
+	{
+		if (running != null)
+			running.onExit();
+		running = null;
 	}
 
 	// A tower as GameLayer.createTower builds one: x and sizes in local units.

@@ -6,6 +6,7 @@ public class LevelDataTests
 	public void StandardLevelTracksSampledAtADifficultyTimeGiveTheFileValues()
 	{
 		GameWorld.New();
+		GameWorld.End();
 		GlobalVariables globals = GlobalVariables.sharedGlobalVariables();
 		// standard_d.plist: difficulty 0 at 0 s up to 1 at 300 s, then held.
 		Assert.Equal(0.5f, globals.Difficulty.valueForX(150));

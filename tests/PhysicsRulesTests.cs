@@ -4,8 +4,10 @@ using Xunit;
 
 // Box2D through the game's own classes: the player, a tower's lift and coins in a running game layer,
 // stepped by its tick (world step, contact manager, object updates).
-public class PhysicsRulesTests
+public class PhysicsRulesTests : System.IDisposable
 {
+	public void Dispose() { GameWorld.End(); }
+
 	// A coin that counts the contacts the game's contact manager hands it.
 	public class CountingCoin : Coin
 	{

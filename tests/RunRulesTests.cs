@@ -4,8 +4,10 @@ using Xunit;
 
 // The rules a run rests on, through the game layer's own entry points (a left tap's notifyPlayerJump)
 // and contacts.
-public class RunRulesTests
+public class RunRulesTests : System.IDisposable
 {
+	public void Dispose() { GameWorld.End(); }
+
 	public class Counter : NSObject
 	{
 		public int count;
