@@ -26,9 +26,9 @@ static class GameWorld
 			ResourceGroup all = (ResourceGroup)ResourceManager.sharedResourceManager().getResource("GlobalState_IOS");
 			foreach (string name in (NSArray)all.Info.Parameters.objectForKey("resources"))
 			{
-				Resource res = ResourceManager.sharedResourceManager().getResource(name);
 				if (name == "achievementPopup")
 					continue;
+				Resource res = ResourceManager.sharedResourceManager().getResource(name);
 				res.incRefCount();
 				while (!res.processStateChange()) { }
 			}
