@@ -92,7 +92,8 @@ static class Host
 	}
 
 	// Each visible node of the running scene, indented by depth: class, anchor point in screen pixels
-	// (the pixels tap takes), sprite frame or texture, and a label's text; then an open phone dialog.
+	// (the pixels tap takes), sprite frame or texture, and a label's text; then the music player's
+	// state and an open phone dialog.
 	static void Screen()
 	{
 		Dictionary<CCSpriteFrame, string> frameNames = new Dictionary<CCSpriteFrame, string>();
@@ -102,6 +103,7 @@ static class Host
 		CCScene scene = CCDirector.sharedDirector().RunningScene;
 		if (scene != null)
 			Print(scene, 0, frameNames);
+		Console.WriteLine("music: " + Microsoft.Xna.Framework.Media.MediaPlayer.State);
 		if (Microsoft.Xna.Framework.GamerServices.Guide.LastMessageBoxText != null)
 			Console.WriteLine("dialog: " + Microsoft.Xna.Framework.GamerServices.Guide.LastMessageBoxTitle + ": " + Microsoft.Xna.Framework.GamerServices.Guide.LastMessageBoxText);
 	}
