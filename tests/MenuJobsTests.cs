@@ -1,0 +1,82 @@
+using System;
+using System.Linq;
+using Xunit;
+
+public class MenuJobsTests
+{
+	// The screens of one run, split at each "music:" line that ends a screen.
+	static string[] Screens(string output)
+	{
+		return output.Split(new[] { "\nmusic: " }, StringSplitOptions.None);
+	}
+
+	[Fact]
+	public void SplashLoadsThenTheMainMenuSlidesInWithMusicSuitAndCloneCount()
+	{
+		string input = "wait 0.1\nscreen\n" + string.Concat(Enumerable.Repeat("wait 0.1\nscreen\n", 40)) + "wait 3\nscreen\nquit\n";
+		string[] screens = Screens(HostRun.Run(input));
+		Assert.Contains("SplashLoader", screens[0]);
+		Assert.Contains("loadingbar", screens[0]);
+		Assert.StartsWith("Stopped", screens[1]);
+
+		// The first screen with the shop button shows it still right of its place.
+		string first = screens.First(s => s.Contains("\"Shop\""));
+		Assert.DoesNotContain("MonstersGenericButton (1370,313) \"Shop\"", first);
+		string last = screens[screens.Length - 2];
+		Assert.Contains("MonstersGenericButton (1370,313) \"Shop\"", last);
+		Assert.Contains("MonstersGenericButton (1370,531) \"Play\"", last);
+		Assert.StartsWith("Playing", screens[screens.Length - 1]);
+		Assert.Contains("RENRETIXAnimationNode (279,530)", last);
+		Assert.Contains("\"Clone #1\"", last);
+	}
+
+	[Fact]
+	public void SuitArrowsCycleTheSuitWhichIsKeptAndBuyOpensTheTrialUpsell()
+	{
+		string home = HostRun.NewHome();
+		string output = HostRun.Run("wait 5\nscreen\ntap 250 601\nwait 1\nscreen\ntap 250 601\nwait 1\nscreen\ntap 122 601\nwait 1\nscreen\n"
+			+ "tap 186 610\nwait 1\ntap 1100 313\nwait 1\nscreen\nback\nwait 1\nscreen\nquit\n", home);
+		string[] screens = Screens(output);
+		// Suit 0 is owned: no price; suits 1 and 2 cost 400 and 500 and show the lock.
+		Assert.DoesNotContain("\"400\"", screens[0]);
+		Assert.Contains("\"400\"", screens[1]);
+		Assert.Contains("MainMenuCharacterSelect_Lock.png", screens[1]);
+		Assert.Contains("\"500\"", screens[2]);
+		Assert.Contains("\"400\"", screens[3]);
+		// The upsell takes the taps meant for the shop button under it.
+		Assert.Contains("LitePromotinalScreen", screens[4]);
+		Assert.Contains("MainMenu (", screens[4]);
+		Assert.DoesNotContain("LitePromotinalScreen", screens[5]);
+		Assert.Contains("MainMenu (", screens[5]);
+
+		// A restart finds suit 1 selected; Back on the main menu leaves the app.
+		output = HostRun.Run("wait 5\nscreen\nback\n", home);
+		Assert.Contains("\"400\"", output);
+		Assert.Contains("back: the app exits", output);
+	}
+
+	[Fact]
+	public void ShopListsScrollOpenTheUpsellOnPurchaseAndBackLeadsToTheMainMenu()
+	{
+		string output = HostRun.Run("wait 5\ntap 1100 313\nwait 2\nscreen\n"
+			+ "tap 190 215\nwait 2\nscreen\ndown 600 550\nmove 600 450\nmove 600 350\nmove 600 250\nwait 0.2\nup 600 250\nwait 2\nscreen\n"
+			+ "tap 857 401\nwait 1\nscreen\nback\nwait 1\nscreen\nback\nwait 2\n"
+			+ "tap 524 220\nwait 2\nscreen\ntap 1100 680\nwait 1\nscreen\nback\nwait 1\nback\nwait 2\n"
+			+ "tap 1150 220\nwait 2\nscreen\nback\nwait 2\nscreen\nback\nwait 2\nscreen\nquit\n");
+		string[] screens = Screens(output);
+		Assert.Contains("ShopMenu (", screens[0]);
+		Assert.Contains("\"Coin pack 1\"", screens[1]);
+		Assert.DoesNotContain("\"Coin pack 3\"", screens[1]);
+		Assert.Contains("\"Coin pack 3\"", screens[2]);
+		Assert.Contains("LitePromotinalScreen", screens[3]);
+		Assert.DoesNotContain("LitePromotinalScreen", screens[4]);
+		Assert.Contains("ShopListMenu (", screens[4]);
+		Assert.Contains("SuitMenu (", screens[5]);
+		Assert.Contains("\"Runner\"", screens[5]);
+		Assert.Contains("LitePromotinalScreen", screens[6]);
+		Assert.Contains("\"5 x Amplifier\"", screens[7]);
+		Assert.Contains("ShopMenu (", screens[8]);
+		Assert.Contains("MainMenu (", screens[9]);
+		Assert.DoesNotContain("Exception", output);
+	}
+}
