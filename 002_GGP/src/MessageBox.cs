@@ -134,7 +134,7 @@ public class MessageBoxButtonDescription : MessageBoxSectionDescription
         {
             // The "content" value selects a class by name, so "Generic" yields
             // MessageBoxGenericButtonDescription; an unknown name yields null.
-            return factoryAllocFullName(NSString.stringWithFormat("MessageBox%@Description", content), data);
+            return factoryAllocFullName(NSString.stringWithFormat("MessageBox%@ButtonDescription", content), data);
         }
 
         return null;
