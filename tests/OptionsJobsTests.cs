@@ -1,7 +1,5 @@
-using System;
 using System.Text.RegularExpressions;
 using cocos2d;
-using Cocos2D;
 using Microsoft.Xna.Framework.GamerServices;
 using SharpDX.Xna.Framework.GamerServices;
 using Xunit;
@@ -102,8 +100,9 @@ public class OptionsJobsTests
 	[Fact]
 	public void PurchasesAreRefusedInTrialOnly()
 	{
-		// The purchase results go through the main-thread queue; the menu reload on a licence change too.
-		try { new XnaTaskQueue(null); } catch (InvalidOperationException) { }
+		// The shared game (its main-thread queue carries the menu reload on a licence change) and the store's manager.
+		GameWorld.New();
+		GameWorld.End();
 		new XBoxLIVE().Initialize(null);
 		if (DLCFramework.DLCManager.Instance == null)
 			new MyDLCManager(null);
