@@ -6,33 +6,31 @@ using Xunit;
 
 public class OptionsJobsTests
 {
-	// Main menu: Options, Play; in trial the bottom button buys the full game, the top one is achievements.
+	// Main menu buttons, then the options toggles (sound, music); in trial the top button (achievements) opens the upsell.
 	const string Start = "wait 6\n", Options = "tap 1100 422\nwait 3\n", Achievements = "tap 947 30\nwait 2\n";
+	const string Toggles = "tap 1113 195\nwait 1\ntap 1113 305\nwait 1\n", CoinsList = "tap 1100 313\nwait 2\ntap 190 215\nwait 2\n";
 
-	static int CreditsY(string screen, int index)
+	static string[] Screens(string output)
 	{
-		return int.Parse(Regex.Matches(screen, "CCLabelTTF \\(\\d+,(-?\\d+)\\)  \"- Credits -\"")[index].Groups[1].Value);
+		return output.Split("CCScene (640,384)");
+	}
+
+	static int CreditsY(string screen)
+	{
+		return int.Parse(Regex.Match(screen, "CCLabelTTF \\(\\d+,(-?\\d+)\\)  \"- Credits -\"").Groups[1].Value);
 	}
 
 	[Fact]
-	public void OptionsTogglesAreKeptAndItsScreensGoBack()
+	public void OptionsTogglesShowTheirStateCreditsFollowASwipeAndBackReturns()
 	{
-		string home = HostRun.NewHome();
-		// Sound and music off, drag the credits down, then the back button.
-		string run = HostRun.Run(Start + Options + "tap 1113 195\nwait 1\ntap 1113 305\nwait 1\nscreen\ndown 640 300\nmove 640 400\nmove 640 500\nscreen\n"
-			+ "up 640 500\ntap 144 711\nwait 3\nscreen\nquit\n", home);
-		string[] screens = run.Split("CCScene (640,384)");
-		Assert.Equal(2, Regex.Matches(screens[1], "OptionsMenuDisable.png").Count);
-		Assert.Equal(CreditsY(screens[1], 0) + 200, CreditsY(screens[2], 0));
-		Assert.Contains("MainMenu (", screens[3]);
+		string run = HostRun.Run(Start + Options + "screen\n" + Toggles + "screen\ndown 640 300\nmove 640 400\nmove 640 500\nscreen\n"
+			+ "up 640 500\ntap 144 711\nwait 3\nscreen\nquit\n");
+		string[] screens = Screens(run);
+		Assert.DoesNotContain("OptionsMenuDisable.png", screens[1]);
+		Assert.Equal(2, Regex.Matches(screens[2], "OptionsMenuDisable.png").Count);
+		Assert.Equal(CreditsY(screens[2]) + 200, CreditsY(screens[3]));
+		Assert.Contains("MainMenu (", screens[4]);
 		Assert.DoesNotContain("Exception", run);
-
-		// A restart finds both off; Back leaves options, then the app.
-		run = HostRun.Run(Start + Options + "screen\nback\nwait 3\nscreen\nback\n", home);
-		screens = run.Split("CCScene (640,384)");
-		Assert.Equal(2, Regex.Matches(screens[1], "OptionsMenuDisable.png").Count);
-		Assert.Contains("MainMenu (", screens[2]);
-		Assert.EndsWith("back: the app exits\n", run);
 	}
 
 	[Fact]
@@ -60,20 +58,19 @@ public class OptionsJobsTests
 	}
 
 	[Fact]
-	public void TrialUpsellClosesWithLaterOrBackAndBuyNowOpensTheStore()
+	public void TrialUpsellFromAchievementsClosesWithLaterAndBuyNowOpensTheStore()
 	{
-		string run = HostRun.Run(Start + Achievements + "screen\ntap 475 569\nwait 2\nscreen\n" + Achievements + "back\nwait 2\nscreen\n"
-			+ Achievements + "tap 805 569\nwait 2\nscreen\nquit\n");
-		string[] screens = run.Split("CCScene (640,384)");
+		string run = HostRun.Run(Start + Achievements + "screen\ntap 475 569\nwait 2\nscreen\n" + Achievements + "tap 805 569\nwait 2\nscreen\nquit\n");
+		string[] screens = Screens(run);
 		Assert.Contains("LitePromotinalScreen (", screens[1]);
 		Assert.Contains("\"Get Full Version Now!\"", screens[1]);
-		Assert.DoesNotContain("Marketplace", screens[0] + screens[1] + screens[2]);
-		for (int i = 2; i <= 4; i++)
+		Assert.DoesNotContain("Marketplace", screens[0] + screens[1]);
+		for (int i = 2; i <= 3; i++)
 		{
 			Assert.Contains("MainMenu (", screens[i]);
 			Assert.DoesNotContain("LitePromotinalScreen", screens[i]);
 		}
-		Assert.Contains("Marketplace: the store page opened.", screens[3]);
+		Assert.Contains("Marketplace: the store page opened.", screens[2]);
 		Assert.DoesNotContain("Exception", run);
 	}
 
@@ -81,20 +78,37 @@ public class OptionsJobsTests
 	public void TrialLeaderboardsButtonOpensTheStore()
 	{
 		string run = HostRun.Run(Start + "screen\ntap 486 740\nwait 2\nscreen\nquit\n");
-		string[] screens = run.Split("CCScene (640,384)");
+		string[] screens = Screens(run);
 		Assert.Contains("\"Buy Full Game\"", screens[1]);
 		Assert.Contains("Marketplace: the store page opened.", screens[1]);
 		Assert.Contains("MainMenu (", screens[2]);
 	}
 
 	[Fact]
-	public void ChosenSuitSurvivesARestart()
+	public void BackLeavesOptionsClosesTheUpsellAndOnTheMainMenuExits()
+	{
+		string run = HostRun.Run(Start + Options + "back\nwait 3\nscreen\n" + Achievements + "back\nwait 2\nscreen\nback\n");
+		string[] screens = Screens(run);
+		Assert.Contains("MainMenu (", screens[1]);
+		Assert.Contains("MainMenu (", screens[2]);
+		Assert.DoesNotContain("LitePromotinalScreen", screens[2]);
+		Assert.DoesNotContain("back: the app exits", screens[1]);
+		Assert.EndsWith("back: the app exits\n", run);
+	}
+
+	[Fact]
+	public void ARestartFindsTheSettingsSuitAndCoinsAsLeft()
 	{
 		string home = HostRun.NewHome();
-		string first = HostRun.Run(Start + "screen\ntap 250 601\nwait 2\nquit\n", home);
-		Assert.DoesNotContain("\"400\"", first);
-		string second = HostRun.Run(Start + "screen\nquit\n", home);
-		Assert.Contains("\"400\"", second);
+		string first = HostRun.Run(Start + "tap 250 601\nwait 2\n" + Options + Toggles + "tap 144 711\nwait 3\n" + CoinsList + "screen\nquit\n", home);
+		string second = HostRun.Run(Start + "screen\n" + Options + "screen\ntap 144 711\nwait 3\n" + CoinsList + "screen\nquit\n", home);
+		string[] screens = Screens(second);
+		Assert.Contains("\"400\"", screens[1]);
+		Assert.Equal(2, Regex.Matches(screens[2], "OptionsMenuDisable.png").Count);
+		string coins = "CCLabelTTF \\(1189,643\\)  \"(\\d+)\"";
+		Assert.Matches(coins, first);
+		Assert.Equal(Regex.Match(first, coins).Groups[1].Value, Regex.Match(screens[3], coins).Groups[1].Value);
+		Assert.DoesNotContain("Exception", first + second);
 	}
 
 	[Fact]
