@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using cocos2d;
+using Microsoft.Phone.Shell;
+using Microsoft.Xna.Framework.GamerServices;
+using SharpDXApp;
 using Xunit;
 
 public class MenuJobsTests
@@ -78,5 +83,65 @@ public class MenuJobsTests
 		Assert.Contains("ShopMenu (", screens[8]);
 		Assert.Contains("MainMenu (", screens[9]);
 		Assert.DoesNotContain("Exception", output);
+	}
+}
+
+// The game started in this process shares the cocos singletons, so it runs alone.
+[CollectionDefinition("game in process", DisableParallelization = true)]
+public class GameInProcess { }
+
+[Collection("game in process")]
+public class MenuJobsInProcessTests
+{
+	static void Frames(float seconds)
+	{
+		for (int i = (int)(seconds * 60); i > 0; i--)
+		{
+			SharpDX.Toolkit.Game.Running.Tick();
+			App.RootFrame.Dispatcher.RunQueued();
+		}
+	}
+
+	static List<CCNode> Children(CCNode node)
+	{
+		List<CCNode> list = new List<CCNode>();
+		foreach (CCNode child in node.Children)
+			list.Add(child);
+		return list;
+	}
+
+	static BuySuitMenu SuitPicker()
+	{
+		return Children(Manager.sharedManager().MenuMaster.ActiveMenu).OfType<BuySuitMenu>().Single();
+	}
+
+	[Fact]
+	public void BuyingASuitShowsTheUpsellInTrialAndAsksForCoinsInFullMode()
+	{
+		new App();
+		PhoneApplicationService.Current.RaiseLaunching();
+		App.RootFrame.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
+		Frames(5);
+		try
+		{
+			BuySuitMenu picker = SuitPicker();
+			picker.selectSuitWithId(1);
+			picker.buyCurrentSuit();
+			Assert.Single(Children(picker.Parent).OfType<LitePromotinalScreen>());
+
+			// Bought: the menu reloads, and suit 1 (400 coins, none owned) asks for a coin pack.
+			Guide.IsTrialMode = false;
+			Utils.notifyCheckForPurchase();
+			Frames(5);
+			picker = SuitPicker();
+			picker.buyCurrentSuit();
+			Assert.Empty(Children(picker.Parent).OfType<LitePromotinalScreen>());
+			Assert.Single(Children(Manager.sharedManager().MenuManager.CurrentMenu).OfType<MessageBox>());
+		}
+		finally
+		{
+			Guide.IsTrialMode = true;
+			Utils.notifyCheckForPurchase();
+		}
 	}
 }
