@@ -176,28 +176,16 @@ namespace cocos2d
 
 		protected virtual void detachChild(CCNode child, bool doCleanup)
 		{
-<<<<<<< .merge_file_6313Nf
 			// Off-stage first, then cleanup; a cleaned-up child is deallocated unless it opted out,
 			// once it is off its parent (its dealloc may remove itself again).
-=======
-			// Off-stage and detached first, then cleanup; a cleaned-up child is deallocated unless it opted out.
->>>>>>> .merge_file_q7QeA0
 			if (isRunning_)
 				child.onExit();
-			child.setParent(null);
-			children_.removeObject(child);
 			if (doCleanup)
 				child.cleanup();
-<<<<<<< .merge_file_6313Nf
 			child.setParent(null);
 			children_.removeObject(child);
 			if (doCleanup && !child.hackDisableDeallocOnCleanup)
 				child.dealloc();
-=======
-				if (!child.hackDisableDeallocOnCleanup)
-					child.dealloc();
-			}
->>>>>>> .merge_file_q7QeA0
 		}
 		#endregion
 
