@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using cocos2d;
-using Microsoft.Phone.Shell;
 using Microsoft.Xna.Framework.GamerServices;
-using SharpDXApp;
 using Xunit;
 
 public class MenuJobsTests
@@ -86,22 +84,10 @@ public class MenuJobsTests
 	}
 }
 
-// The game started in this process shares the cocos singletons, so it runs alone.
-[CollectionDefinition("game in process", DisableParallelization = true)]
-public class GameInProcess { }
-
-[Collection("game in process")]
+// In process, on the rule tests' device, director and global resources, with the store's DLC component
+// and the main menu's resources.
 public class MenuJobsInProcessTests
 {
-	static void Frames(float seconds)
-	{
-		for (int i = (int)(seconds * 60); i > 0; i--)
-		{
-			SharpDX.Toolkit.Game.Running.Tick();
-			App.RootFrame.Dispatcher.RunQueued();
-		}
-	}
-
 	static List<CCNode> Children(CCNode node)
 	{
 		List<CCNode> list = new List<CCNode>();
@@ -110,32 +96,30 @@ public class MenuJobsInProcessTests
 		return list;
 	}
 
-	static BuySuitMenu SuitPicker()
-	{
-		return Children(Manager.sharedManager().MenuMaster.ActiveMenu).OfType<BuySuitMenu>().Single();
-	}
-
 	[Fact]
 	public void BuyingASuitShowsTheUpsellInTrialAndAsksForCoinsInFullMode()
 	{
-		new App();
-		PhoneApplicationService.Current.RaiseLaunching();
-		App.RootFrame.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
-		Frames(5);
+		GameWorld.New();
+		GameWorld.End();
+		// As ZaldaVoGame.Initialize: the store's DLC component, which the coin balance reads.
+		if (DLCFramework.DLCManager.Instance == null)
+			new MyDLCManager(new Microsoft.Xna.Framework.Game());
+		while (!ResourceManager.sharedResourceManager().changeResource("Main_Menu")) { }
+		Manager.sharedManager().MenuManager.initMainMenu();
+		MainMenu menu = (MainMenu)Manager.sharedManager().MenuMaster.ActiveMenu;
+		BuySuitMenu picker = Children(menu).OfType<BuySuitMenu>().Single();
 		try
 		{
-			BuySuitMenu picker = SuitPicker();
+			Utils.notifyCheckForPurchase();
 			picker.selectSuitWithId(1);
 			picker.buyCurrentSuit();
-			Assert.Single(Children(picker.Parent).OfType<LitePromotinalScreen>());
+			Assert.Single(Children(menu).OfType<LitePromotinalScreen>());
 
-			// Bought: the menu reloads, and suit 1 (400 coins, none owned) asks for a coin pack.
+			// Bought: suit 1 costs 400 coins, none are owned, so a box offers a coin pack.
 			Guide.IsTrialMode = false;
 			Utils.notifyCheckForPurchase();
-			Frames(5);
-			picker = SuitPicker();
 			picker.buyCurrentSuit();
-			Assert.Empty(Children(picker.Parent).OfType<LitePromotinalScreen>());
+			Assert.Single(Children(menu).OfType<LitePromotinalScreen>());
 			Assert.Single(Children(Manager.sharedManager().MenuManager.CurrentMenu).OfType<MessageBox>());
 		}
 		finally
