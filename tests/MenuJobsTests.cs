@@ -126,6 +126,7 @@ public class MenuJobsInProcessTests
 		{
 			Guide.IsTrialMode = true;
 			Utils.notifyCheckForPurchase();
+			Savegame.sharedSavegame().SuitId = 0;
 		}
 	}
 }
