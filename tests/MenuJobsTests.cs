@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using cocos2d;
+using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 
 public class MenuJobsTests
@@ -78,5 +81,52 @@ public class MenuJobsTests
 		Assert.Contains("ShopMenu (", screens[8]);
 		Assert.Contains("MainMenu (", screens[9]);
 		Assert.DoesNotContain("Exception", output);
+	}
+}
+
+// In process, on the rule tests' device, director and global resources, with the store's DLC component
+// and the main menu's resources.
+public class MenuJobsInProcessTests
+{
+	static List<CCNode> Children(CCNode node)
+	{
+		List<CCNode> list = new List<CCNode>();
+		foreach (CCNode child in node.Children)
+			list.Add(child);
+		return list;
+	}
+
+	[Fact]
+	public void BuyingASuitShowsTheUpsellInTrialAndAsksForCoinsInFullMode()
+	{
+		GameWorld.New();
+		GameWorld.End();
+		// As ZaldaVoGame.Initialize: the store's DLC component, which the coin balance reads.
+		if (DLCFramework.DLCManager.Instance == null)
+			new MyDLCManager(new Microsoft.Xna.Framework.Game());
+		while (!ResourceManager.sharedResourceManager().changeResource("Main_Menu")) { }
+		Manager.sharedManager().MenuManager.initMainMenu();
+		MainMenu menu = (MainMenu)Manager.sharedManager().MenuMaster.ActiveMenu;
+		BuySuitMenu picker = Children(menu).OfType<BuySuitMenu>().Single();
+		try
+		{
+			Utils.notifyCheckForPurchase();
+			picker.selectSuitWithId(1);
+			picker.buyCurrentSuit();
+			Assert.Single(Children(menu).OfType<LitePromotinalScreen>());
+
+			// Bought: suit 1 costs 400 coins, none are owned, so a box offers a coin pack.
+			Guide.IsTrialMode = false;
+			Utils.notifyCheckForPurchase();
+			picker.buyCurrentSuit();
+			Assert.Single(Children(menu).OfType<LitePromotinalScreen>());
+			Assert.Single(Children(Manager.sharedManager().MenuManager.CurrentMenu).OfType<MessageBox>());
+		}
+		finally
+		{
+			Guide.IsTrialMode = true;
+			Utils.notifyCheckForPurchase();
+			Savegame.sharedSavegame().SuitId = 0;
+		}
 	}
 }
