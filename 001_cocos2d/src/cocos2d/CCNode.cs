@@ -176,17 +176,15 @@ namespace cocos2d
 
 		protected virtual void detachChild(CCNode child, bool doCleanup)
 		{
-			// Off-stage first, then cleanup; a cleaned-up child is deallocated unless it opted out.
+			// Off-stage first, then cleanup; a cleaned-up child is deallocated, once detached, unless it opted out.
 			if (isRunning_)
 				child.onExit();
 			if (doCleanup)
-			{
 				child.cleanup();
-				if (!child.hackDisableDeallocOnCleanup)
-					child.dealloc();
-			}
 			child.setParent(null);
 			children_.removeObject(child);
+			if (doCleanup && !child.hackDisableDeallocOnCleanup)
+				child.dealloc();
 		}
 		#endregion
 
