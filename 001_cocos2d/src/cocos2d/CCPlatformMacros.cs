@@ -178,7 +178,8 @@ namespace cocos2d
         // -(NSString*)lastPathComponent;
         public static string lastPathComponent(this string a)
         {
-            return Path.GetFileName(a);
+            // The phone's paths ("Content\\name") use backslashes, which only Windows splits at.
+            return Path.GetFileName(a.Replace('\\', '/'));
         }
 
         // -(NSArray*)pathComponents;
