@@ -46,7 +46,7 @@ public class GravitySuit : CCNode, RENRETIXAnimationProtocol, CCSchedulerUpdatab
 	{
 		this.removeFromParentAndCleanup(true);
 		
-		_suitAnimNode.removeFromParentAndCleanup(true);
+		_suitAnimNode?.removeFromParentAndCleanup(true);
 		
 		// Balances the retain in init. Call prepareDeletion only once, since dealloc also calls
 		// it.

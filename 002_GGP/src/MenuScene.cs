@@ -75,7 +75,7 @@ public class MenuScene : CCLayer, RENRETIXAnimationProtocol
             this._menuGuy.removeFromParentAndCleanup( true );
         }
 
-        this._topLabel.removeFromParentAndCleanup( true );
+        this._topLabel?.removeFromParentAndCleanup( true );
         this._topLabel = null;
 
         base.dealloc();

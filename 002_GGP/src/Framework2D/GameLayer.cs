@@ -1192,7 +1192,7 @@ namespace Framework2D
 
         public void unregisterPhysicsObject(PhysicsObject obj)
         {
-            _physicsObjects.removeObject(obj);
+            _physicsObjects?.removeObject(obj);
             unregisterGameObject(obj);
         }
 
