@@ -4,6 +4,13 @@ using System.IO;
 // Runs the README's start (the host program) in its own process and home folder, with typed input.
 static class HostRun
 {
+	// In-process tests keep the game's savegame (the isolated store) in a fresh folder, not the user's.
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void UseOwnStore()
+	{
+		System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", NewHome());
+	}
+
 	public static string NewHome()
 	{
 		return Directory.CreateTempSubdirectory("home").FullName;
