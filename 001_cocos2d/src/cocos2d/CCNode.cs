@@ -176,7 +176,8 @@ namespace cocos2d
 
 		protected virtual void detachChild(CCNode child, bool doCleanup)
 		{
-			// Off-stage first, then cleanup; a cleaned-up child is deallocated, once detached, unless it opted out.
+			// Off-stage first, then cleanup; a cleaned-up child is deallocated unless it opted out,
+			// once it is off its parent (its dealloc may remove itself again).
 			if (isRunning_)
 				child.onExit();
 			if (doCleanup)

@@ -178,7 +178,7 @@ namespace cocos2d
         // -(NSString*)lastPathComponent;
         public static string lastPathComponent(this string a)
         {
-            // The phone's paths ("Content\\name") use backslashes, which only Windows splits at.
+            // Package paths use '\' (as on the phone) whatever the host's separator.
             return Path.GetFileName(a.Replace('\\', '/'));
         }
 
