@@ -1,0 +1,141 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class RunJobsTests
+{
+	// Main menu Play, then the tutorial's steps done as asked: three left taps, two holds on the right.
+	const string Tutorial = "wait 6\ntap 1073 531\nwait 6\nscreen\ntap 200 400\nwait 1.2\ntap 200 400\nwait 1.2\ntap 200 400\nwait 4.5\nscreen\n"
+		+ "down 1100 400\nwait 1\nup 1100 400\nwait 1.5\ndown 1100 400\nwait 1\nup 1100 400\nwait 1\nscreen\n";
+	// Taps on the left every half second: jumps, and double jumps in the air, until the run ends.
+	static readonly string Jumps = string.Concat(Enumerable.Repeat("tap 200 400\nwait 0.5\n", 16));
+	// From the main menu of a home that has seen the tutorial: Play, then Start on the loadout.
+	const string StartRun = "wait 6\ntap 1073 531\nwait 3\ntap 1300 660\nwait 2\n";
+
+	static string[] Screens(string output)
+	{
+		return output.Split(new[] { "\nmusic: " }, StringSplitOptions.None);
+	}
+
+	static int Number(string screen, string pattern)
+	{
+		return int.Parse(Regex.Match(screen, pattern).Groups[1].Value);
+	}
+
+	// The HUD's distance and coin labels.
+	const string HudDistance = "CCLabelBMFont \\(1133,59\\) \"(\\d+)\"";
+	const string HudCoins = "CCLabelBMFont \\(1133,30\\) \"(\\d+)\"";
+
+	static string HomeAfterTutorial()
+	{
+		string home = HostRun.NewHome();
+		HostRun.Run(Tutorial + "wait 6\nquit\n", home);
+		return home;
+	}
+
+	[Fact]
+	public void TheFirstPlayShowsTheTutorialStepsInTurnThenTheStandardRun()
+	{
+		string home = HostRun.NewHome();
+		string[] screens = Screens(HostRun.Run(Tutorial + "wait 6\nscreen\nquit\n", home));
+		Assert.Contains("\"Jumps: 0 / 3\"", screens[0]);
+		Assert.Contains("\"Lifts: 0 / 2\"", screens[1]);
+		Assert.Contains("\"You are ready. Run!\"", screens[2]);
+		Assert.Contains("TutorialTapArea", screens[2]);
+		// The standard run: towers from its tracks, no tutorial.
+		Assert.DoesNotContain("TutorialScreen", screens[3]);
+		Assert.True(Regex.Matches(screens[3], "\n      Tower \\(").Count > 3);
+		Assert.DoesNotContain("Exception", string.Concat(screens));
+
+		// Shown once: Play now leads to the loadout.
+		string output = HostRun.Run("wait 6\ntap 1073 531\nwait 3\nscreen\nquit\n", home);
+		Assert.Contains("ConsumablesMenu (", output);
+		Assert.DoesNotContain("GameLayer", output);
+	}
+
+	[Fact]
+	public void PlayLaterOpensTheLoadoutWhoseListAndLockedSlotOpenTheUpsellAndStartRuns()
+	{
+		string[] screens = Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 3\nscreen\ntap 1112 402\nwait 1\nscreen\nback\nwait 1\nscreen\n"
+			+ "tap 245 133\nwait 1\nscreen\nback\nwait 1\ntap 1300 660\nwait 3\nscreen\nquit\n", HomeAfterTutorial()));
+		Assert.Contains("\"Powers\"", screens[0]);
+		Assert.DoesNotContain("LitePromotinalScreen", screens[0]);
+		Assert.Contains("LitePromotinalScreen", screens[1]);
+		Assert.DoesNotContain("LitePromotinalScreen", screens[2]);
+		Assert.Contains("LitePromotinalScreen", screens[3]);
+		Assert.Contains("GameLayer", screens[4]);
+		Assert.DoesNotContain("TutorialScreen", screens[4]);
+	}
+
+	[Fact]
+	public void ARunCountsDistanceAndCoinsAndEndsWhenThePlayerFallsOff()
+	{
+		string home = HomeAfterTutorial();
+		string[] screens = Screens(HostRun.Run(StartRun + "screen\nwait 1\nscreen\n" + Jumps + "wait 3\nscreen\nquit\n", home));
+		int first = Number(screens[0], HudDistance), second = Number(screens[1], HudDistance);
+		Assert.True(first > 0 && second > first);
+		Assert.Contains("Player (", screens[1]);
+		Assert.Contains("\n      Coin (", screens[1]);
+		// Jumping over the gaps collects coins; the run ends with the game over.
+		Assert.Contains("GameOverMenu", screens[2]);
+		Assert.True(Number(screens[2], "\"(\\d+) m\"") > second);
+		Assert.True(Number(screens[2], "CCLabelTTF \\(1080,183\\)  \"(\\d+)\"") > 0);
+
+		// With no input the player runs off the first tower and the run ends.
+		string output = HostRun.Run(StartRun + "wait 8\nscreen\nquit\n", home);
+		Assert.Contains("GameOverMenu", output);
+		Assert.Contains("\"Clone destroyed\"", output);
+	}
+
+	[Fact]
+	public void PauseResumesRestartsAndLeavesTheRun()
+	{
+		string home = HomeAfterTutorial();
+		// Back pauses, Back again counts down and goes on; the pause button, Restart and Yes begin again.
+		string[] screens = Screens(HostRun.Run(StartRun + "back\nwait 1\nscreen\nwait 1\nscreen\nback\nwait 3.5\nscreen\n"
+			+ "tap 1230 30\nwait 1\ntap 973 682\nwait 1\nscreen\ntap 543 437\nwait 2\nscreen\n"
+			+ "tap 1230 30\nwait 1\ntap 307 682\nwait 1\nscreen\ntap 543 437\nwait 3\nscreen\nquit\n", home));
+		Assert.Contains("\"Paused\"", screens[0]);
+		Assert.Equal(Number(screens[0], HudDistance), Number(screens[1], HudDistance));
+		Assert.True(Number(screens[2], HudDistance) > Number(screens[1], HudDistance));
+		Assert.DoesNotContain("PauseLayer", screens[2]);
+		Assert.Contains("\"Restart this run?\"", screens[3]);
+		Assert.True(Number(screens[4], HudDistance) < Number(screens[2], HudDistance));
+		Assert.Contains("\"Leave this run?\"", screens[5]);
+		Assert.Contains("MainMenu (", screens[6]);
+		Assert.DoesNotContain("GameLayer", screens[6]);
+	}
+
+	[Fact]
+	public void GameOverBanksTheCoinsKeepsTheBestDistanceAndRetryLeadsToTheLoadout()
+	{
+		string home = HomeAfterTutorial();
+		string[] screens = Screens(HostRun.Run(StartRun + Jumps + "wait 3\nscreen\ntap 1250 660\nwait 3\nscreen\nquit\n", home));
+		Assert.Contains("\"Jump 20 times\"", screens[0]);
+		int coins = Number(screens[0], "CCLabelTTF \\(1080,183\\)  \"(\\d+)\"");
+		Assert.True(coins > 0);
+		Assert.Contains("ConsumablesMenu (", screens[1]);
+		Assert.Contains("CCLabelTTF (693,712)  \"" + coins + "\"", screens[1]);
+
+		// After a restart the loadout shows the banked coins and a new run marks the best distance.
+		screens = Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 3\nscreen\ntap 1300 660\nwait 2\nscreen\nquit\n", home));
+		Assert.Contains("CCLabelTTF (693,712)  \"" + coins + "\"", screens[0]);
+		Assert.Contains("\"Best\"", screens[1]);
+	}
+
+	[Fact]
+	public void AfterFifteenMinutesOfPlayTheRunEndsWithTheFinalUpsellAndPlayIsBlocked()
+	{
+		// The tutorial revives its player, so a long wait in it adds up the play time the game saves.
+		string home = HostRun.NewHome();
+		string output = HostRun.Run("wait 6\ntap 1073 531\nwait 905\nscreen\nquit\n", home);
+		Assert.Contains("LitePromotinalScreen", output);
+		Assert.Contains("\"Trial mode limit reached\"", output);
+
+		output = HostRun.Run("wait 6\ntap 1073 531\nwait 2\nscreen\nquit\n", home);
+		Assert.Contains("MainMenu (", output);
+		Assert.Contains("\"Trial mode limit reached\"", output);
+		Assert.DoesNotContain("GameLayer", output);
+	}
+}
