@@ -99,14 +99,18 @@ public class OptionsJobsTests
 	[Fact]
 	public void ARestartFindsTheSettingsSuitAndCoinsAsLeft()
 	{
+		// Coins come from a run: the tutorial (as the run tests do it), then a run of jumps to its game over, Back to the menu.
 		string home = HostRun.NewHome();
-		string first = HostRun.Run(Start + "tap 250 601\nwait 2\n" + Options + Toggles + "tap 144 711\nwait 3\n" + CoinsList + "screen\nquit\n", home);
+		HostRun.Run("wait 6\ntap 1073 531\nwait 6\ntap 200 400\nwait 1.2\ntap 200 400\nwait 1.2\ntap 200 400\nwait 4.5\ndown 1100 400\nwait 1\n"
+			+ "up 1100 400\nwait 1.5\ndown 1100 400\nwait 1\nup 1100 400\nwait 7\nquit\n", home);
+		string first = HostRun.Run("wait 6\ntap 1073 531\nwait 3\ntap 1300 660\nwait 2\n" + string.Concat(System.Linq.Enumerable.Repeat("tap 200 400\nwait 0.5\n", 16))
+			+ "wait 3\nback\nwait 3\ntap 250 601\nwait 2\n" + Options + Toggles + "tap 144 711\nwait 3\n" + CoinsList + "screen\nquit\n", home);
 		string second = HostRun.Run(Start + "screen\n" + Options + "screen\ntap 144 711\nwait 3\n" + CoinsList + "screen\nquit\n", home);
 		string[] screens = Screens(second);
 		Assert.Contains("\"400\"", screens[1]);
 		Assert.Equal(2, Regex.Matches(screens[2], "OptionsMenuDisable.png").Count);
 		string coins = "CCLabelTTF \\(1189,643\\)  \"(\\d+)\"";
-		Assert.Matches(coins, first);
+		Assert.True(int.Parse(Regex.Match(first, coins).Groups[1].Value) > 0);
 		Assert.Equal(Regex.Match(first, coins).Groups[1].Value, Regex.Match(screens[3], coins).Groups[1].Value);
 		Assert.DoesNotContain("Exception", first + second);
 	}
