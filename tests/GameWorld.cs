@@ -37,6 +37,8 @@ static class GameWorld
 			GameLayer level = (GameLayer)new GameLayer().initGameScene();
 			level.readFile(CCFileUtils.fullPathFromRelativePath("standard.plist"));
 			GlobalVariables.sharedGlobalVariables().readConfigurationForLevelFile();
+			// A mission the test's events complete would show its popup, which needs a running scene.
+			PopupMessageQueue.@global().disable();
 		}
 		End();
 		Savegame.sharedSavegame().ShowedTutorial = true;
