@@ -8,8 +8,10 @@ public class RunJobsTests
 	// Main menu Play, then the tutorial's steps done as asked: three left taps, two holds on the right.
 	const string Tutorial = "wait 6\ntap 1073 531\nwait 6\nscreen\ntap 200 400\nwait 1.2\ntap 200 400\nwait 1.2\ntap 200 400\nwait 4.5\nscreen\n"
 		+ "down 1100 400\nwait 1\nup 1100 400\nwait 1.5\ndown 1100 400\nwait 1\nup 1100 400\nwait 1\nscreen\n";
-	// Taps on the left every half second: jumps, and double jumps in the air, until the run ends.
-	static readonly string Jumps = string.Concat(Enumerable.Repeat("tap 200 400\nwait 0.5\n", 16));
+	// A second's hold on the right raises the lift through the first coins, then taps on the left every
+	// half second jump, and double-jump in the air, until the run ends.
+	const string Lift = "down 1100 400\nwait 1\nup 1100 400\n";
+	static readonly string Play = Lift + string.Concat(Enumerable.Repeat("tap 200 400\nwait 0.5\n", 12)) + "wait 8\n";
 	// From the main menu of a home that has seen the tutorial: Play, then Start on the loadout.
 	const string StartRun = "wait 6\ntap 1073 531\nwait 3\ntap 1300 660\nwait 2\n";
 
@@ -69,23 +71,19 @@ public class RunJobsTests
 	}
 
 	[Fact]
-	public void ARunCountsDistanceAndCoinsAndEndsWhenThePlayerFallsOff()
+	public void ARunCountsDistanceAndCoinsUntilThePlayerFalls()
 	{
 		string home = HomeAfterTutorial();
-		string[] screens = Screens(HostRun.Run(StartRun + "screen\nwait 1\nscreen\n" + Jumps + "wait 3\nscreen\nquit\n", home));
+		string[] screens = Screens(HostRun.Run(StartRun + "screen\nwait 1\nscreen\n" + Play + "screen\nquit\n", home));
 		int first = Number(screens[0], HudDistance), second = Number(screens[1], HudDistance);
 		Assert.True(first > 0 && second > first);
 		Assert.Contains("Player (", screens[1]);
 		Assert.Contains("\n      Coin (", screens[1]);
-		// Jumping over the gaps collects coins; the run ends with the game over.
+		// Jumping over the gaps collects coins; falling at last ends the run with the game over.
 		Assert.Contains("GameOverMenu", screens[2]);
 		Assert.True(Number(screens[2], "\"(\\d+) m\"") > second);
 		Assert.True(Number(screens[2], "CCLabelTTF \\(1080,183\\)  \"(\\d+)\"") > 0);
-
-		// With no input the player runs off the first tower and the run ends.
-		string output = HostRun.Run(StartRun + "wait 8\nscreen\nquit\n", home);
-		Assert.Contains("GameOverMenu", output);
-		Assert.Contains("\"Clone destroyed\"", output);
+		Assert.Contains("\"Clone destroyed\"", screens[2]);
 	}
 
 	[Fact]
@@ -111,17 +109,31 @@ public class RunJobsTests
 	public void GameOverBanksTheCoinsKeepsTheBestDistanceAndRetryLeadsToTheLoadout()
 	{
 		string home = HomeAfterTutorial();
-		string[] screens = Screens(HostRun.Run(StartRun + Jumps + "wait 3\nscreen\ntap 1250 660\nwait 3\nscreen\nquit\n", home));
-		Assert.Contains("\"Jump 20 times\"", screens[0]);
+		string[] screens = Screens(HostRun.Run(StartRun + Lift + "wait 8\nscreen\ntap 1250 660\nwait 3\nscreen\nquit\n", home));
 		int coins = Number(screens[0], "CCLabelTTF \\(1080,183\\)  \"(\\d+)\"");
 		Assert.True(coins > 0);
 		Assert.Contains("ConsumablesMenu (", screens[1]);
 		Assert.Contains("CCLabelTTF (693,712)  \"" + coins + "\"", screens[1]);
 
 		// After a restart the loadout shows the banked coins and a new run marks the best distance.
-		screens = Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 3\nscreen\ntap 1300 660\nwait 2\nscreen\nquit\n", home));
+		screens = Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 3\nscreen\ntap 1300 660\nwait 2\n" + Lift + "screen\nquit\n", home));
 		Assert.Contains("CCLabelTTF (693,712)  \"" + coins + "\"", screens[0]);
 		Assert.Contains("\"Best\"", screens[1]);
+	}
+
+	[Fact]
+	public void MissionsCountWhatRunsDoAndKeepTheirCountsAcrossRestarts()
+	{
+		string home = HomeAfterTutorial();
+		string first = HostRun.Run(StartRun + Play + "screen\nquit\n", home);
+		Assert.Contains("\"Reach 10 towers", first);
+		Assert.Contains("\"Jump 20 times\"", first);
+		HostRun.Run(StartRun + Play + "quit\n", home);
+		string third = HostRun.Run(StartRun + Play + "screen\nquit\n", home);
+		// Towers landed on in three runs, two of them in earlier processes, complete the tower mission.
+		Assert.Contains("\"Reach 10 towers: done!\"", third);
+		Assert.Contains("PauseMenuCheck.png", third);
+		Assert.Contains("\"Land perfectly 5 times", third);
 	}
 
 	[Fact]
