@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -134,6 +135,24 @@ public class RunJobsTests
 		Assert.Contains("\"Reach 10 towers: done!\"", third);
 		Assert.Contains("PauseMenuCheck.png", third);
 		Assert.Contains("\"Land perfectly 5 times", third);
+	}
+
+	[Fact]
+	public void AchievementProgressFromTheRunsEventsIsKeptInTheSavegame()
+	{
+		string home = HomeAfterTutorial();
+		Assert.Contains("\"restart_01\":[\"{System.Object\",{\"complete\":false", Settings(home));
+		// Restarting a run from the pause menu posts RESTART, which completes the first restart achievement.
+		HostRun.Run(StartRun + "tap 1230 30\nwait 1\ntap 973 682\nwait 1\ntap 543 437\nwait 2\nquit\n", home);
+		string settings = Settings(home);
+		Assert.Contains("\"restart_01\":[\"{System.Object\",{\"complete\":true", settings);
+		Assert.Contains("\"achievement.plist_b\"", settings);
+	}
+
+	// The phone's isolated-store settings, where the game's NSUserDefaults keep achievement.plist_b.
+	static string Settings(string home)
+	{
+		return File.ReadAllText(Directory.GetFiles(home, "__ApplicationSettings", SearchOption.AllDirectories).Single());
 	}
 
 	[Fact]
