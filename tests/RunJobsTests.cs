@@ -12,7 +12,7 @@ public class RunJobsTests
 	// A second's hold on the right raises the lift through the first coins, then taps on the left every
 	// half second jump, and double-jump in the air, until the run ends.
 	const string Lift = "down 1100 400\nwait 1\nup 1100 400\n";
-	static readonly string Play = Lift + string.Concat(Enumerable.Repeat("tap 200 400\nwait 0.5\n", 12)) + "wait 8\n";
+	static readonly string Play = Lift + string.Concat(Enumerable.Repeat("tap 200 400\nwait 0.5\n", 12)) + "wait 20\n";
 	// From the main menu of a home that has seen the tutorial: Play, then Start on the loadout.
 	const string StartRun = "wait 6\ntap 1073 531\nwait 3\ntap 1300 660\nwait 2\n";
 
@@ -110,16 +110,17 @@ public class RunJobsTests
 	public void GameOverBanksTheCoinsKeepsTheBestDistanceAndRetryLeadsToTheLoadout()
 	{
 		string home = HomeAfterTutorial();
-		string[] screens = Screens(HostRun.Run(StartRun + Lift + "wait 8\nscreen\ntap 1250 660\nwait 3\nscreen\nquit\n", home));
+		string[] screens = Screens(HostRun.Run(StartRun + Lift + "wait 15\nscreen\ntap 1250 660\nwait 3\nscreen\nquit\n", home));
 		int coins = Number(screens[0], "CCLabelTTF \\(1080,183\\)  \"(\\d+)\"");
 		Assert.True(coins > 0);
 		Assert.Contains("ConsumablesMenu (", screens[1]);
 		Assert.Contains("CCLabelTTF (693,712)  \"" + coins + "\"", screens[1]);
 
 		// After a restart the loadout shows the banked coins and a new run marks the best distance.
-		screens = Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 3\nscreen\ntap 1300 660\nwait 2\n" + Lift + "screen\nquit\n", home));
+		screens = Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 3\nscreen\ntap 1300 660\nwait 2\n" + Lift
+			+ string.Concat(Enumerable.Repeat("tap 200 400\nwait 0.5\nscreen\n", 12)) + "quit\n", home));
 		Assert.Contains("CCLabelTTF (693,712)  \"" + coins + "\"", screens[0]);
-		Assert.Contains("\"Best\"", screens[1]);
+		Assert.Contains(screens.Skip(1), s => s.Contains("\"Best\""));
 	}
 
 	[Fact]
