@@ -99,12 +99,12 @@ public class OptionsJobsTests
 	[Fact]
 	public void ARestartFindsTheSettingsSuitAndCoinsAsLeft()
 	{
-		// Coins come from a run: the tutorial (as the run tests do it), then a run of jumps to its game over, Back to the menu.
+		// Coins come from a run: the tutorial (as the run tests do it), then a run (the lift, then jumps) to its game over, Back to the menu.
 		string home = HostRun.NewHome();
 		HostRun.Run("wait 6\ntap 1073 531\nwait 6\ntap 200 400\nwait 1.2\ntap 200 400\nwait 1.2\ntap 200 400\nwait 4.5\ndown 1100 400\nwait 1\n"
 			+ "up 1100 400\nwait 1.5\ndown 1100 400\nwait 1\nup 1100 400\nwait 7\nquit\n", home);
-		string first = HostRun.Run("wait 6\ntap 1073 531\nwait 3\ntap 1300 660\nwait 2\n" + string.Concat(System.Linq.Enumerable.Repeat("tap 200 400\nwait 0.5\n", 16))
-			+ "wait 3\nback\nwait 3\ntap 250 601\nwait 2\n" + Options + Toggles + "tap 144 711\nwait 3\n" + CoinsList + "screen\nquit\n", home);
+		string first = HostRun.Run("wait 6\ntap 1073 531\nwait 3\ntap 1300 660\nwait 2\ndown 1100 400\nwait 1\nup 1100 400\n"
+			+ string.Concat(System.Linq.Enumerable.Repeat("tap 200 400\nwait 0.5\n", 12)) + "wait 90\nback\nwait 3\ntap 250 601\nwait 2\n" + Options + Toggles + "tap 144 711\nwait 3\n" + CoinsList + "screen\nquit\n", home);
 		string second = HostRun.Run(Start + "screen\n" + Options + "screen\ntap 144 711\nwait 3\n" + CoinsList + "screen\nquit\n", home);
 		string[] screens = Screens(second);
 		Assert.Contains("\"400\"", screens[1]);

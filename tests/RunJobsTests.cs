@@ -12,7 +12,7 @@ public class RunJobsTests
 	// A second's hold on the right raises the lift through the first coins, then taps on the left every
 	// half second jump, and double-jump in the air, until the run ends.
 	const string Lift = "down 1100 400\nwait 1\nup 1100 400\n";
-	static readonly string Play = Lift + string.Concat(Enumerable.Repeat("tap 200 400\nwait 0.5\n", 12)) + "wait 20\n";
+	static readonly string Play = Lift + string.Concat(Enumerable.Repeat("tap 200 400\nwait 0.5\n", 12)) + "wait 90\n";
 	// From the main menu of a home that has seen the tutorial: Play, then Start on the loadout.
 	const string StartRun = "wait 6\ntap 1073 531\nwait 3\ntap 1300 660\nwait 2\n";
 
