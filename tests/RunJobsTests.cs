@@ -161,11 +161,15 @@ public class RunJobsTests
 	{
 		// The tutorial revives its player, so a long wait in it adds up the play time the game saves.
 		string home = HostRun.NewHome();
-		string output = HostRun.Run("wait 6\ntap 1073 531\nwait 905\nscreen\nquit\n", home);
-		Assert.Contains("LitePromotinalScreen", output);
-		Assert.Contains("\"Trial mode limit reached\"", output);
+		// The final upsell counts down before Later is enabled; Later then leaves the run for the main menu.
+		string[] screens = Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 906\nscreen\nwait 8\nscreen\ntap 475 569\nwait 2\nscreen\nquit\n", home));
+		Assert.Contains("\"Trial mode limit reached\"", screens[0]);
+		Assert.Matches("GenericButtonDisabledLeft.png\n(.*\n)*        CCLabelTTF \\([-\\d]+,\\d+\\)  \"[1-9]\"", screens[0]);
+		Assert.Contains("\"Buy\nLater\"", screens[1]);
+		Assert.Contains("MainMenu (", screens[2]);
+		Assert.DoesNotContain("GameLayer", screens[2]);
 
-		output = HostRun.Run("wait 6\ntap 1073 531\nwait 2\nscreen\nquit\n", home);
+		string output = HostRun.Run("wait 6\ntap 1073 531\nwait 2\nscreen\nquit\n", home);
 		Assert.Contains("MainMenu (", output);
 		Assert.Contains("\"Trial mode limit reached\"", output);
 		Assert.DoesNotContain("GameLayer", output);
