@@ -139,6 +139,18 @@ public class RunJobsTests
 	}
 
 	[Fact]
+	public void WhenAllMissionsAreDoneRetryBringsTheLevelUpPopupThenTheLevelUpMenu()
+	{
+		// Runs one after another, each left by Retry, until the three missions are done; the popup then holds the screen.
+		string runs = string.Concat(Enumerable.Repeat("tap 1300 660\nwait 2\n" + Play + "tap 1250 660\nwait 4\n", 16));
+		string[] screens = Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 3\n" + runs + "screen\ntap 896 637\nwait 4\nscreen\nquit\n", HomeAfterTutorial()));
+		Assert.Contains("LevelUpRewardPopup", screens[0]);
+		Assert.Contains("\"+ 1,000\"", screens[0]);
+		Assert.Contains("LevelUpMenu (", screens[1]);
+		Assert.Contains("\"Level 2\"", screens[1]);
+	}
+
+	[Fact]
 	public void AchievementProgressFromTheRunsEventsIsKeptInTheSavegame()
 	{
 		string home = HomeAfterTutorial();
