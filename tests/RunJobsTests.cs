@@ -110,7 +110,7 @@ public class RunJobsTests
 	public void GameOverBanksTheCoinsKeepsTheBestDistanceAndRetryLeadsToTheLoadout()
 	{
 		string home = HomeAfterTutorial();
-		string[] screens = Screens(HostRun.Run(StartRun + Lift + "wait 15\nscreen\ntap 1250 660\nwait 3\nscreen\nquit\n", home));
+		string[] screens = Screens(HostRun.Run(StartRun + Play + "screen\ntap 1250 660\nwait 3\nscreen\nquit\n", home));
 		int coins = Number(screens[0], "CCLabelTTF \\(1080,183\\)  \"(\\d+)\"");
 		Assert.True(coins > 0);
 		Assert.Contains("ConsumablesMenu (", screens[1]);
