@@ -109,18 +109,23 @@ public class RunJobsTests
 	[Fact]
 	public void GameOverBanksTheCoinsKeepsTheBestDistanceAndRetryLeadsToTheLoadout()
 	{
+		// A short run left from the pause menu sets the best distance, which is kept when the game quits.
 		string home = HomeAfterTutorial();
-		string[] screens = Screens(HostRun.Run(StartRun + Play + "screen\ntap 1250 660\nwait 3\nscreen\nquit\n", home));
-		int coins = Number(screens[0], "CCLabelTTF \\(1080,183\\)  \"(\\d+)\"");
-		Assert.True(coins > 0);
-		Assert.Contains("ConsumablesMenu (", screens[1]);
-		Assert.Contains("CCLabelTTF (693,712)  \"" + coins + "\"", screens[1]);
+		HostRun.Run(StartRun + "wait 1\ntap 1230 30\nwait 1\ntap 307 682\nwait 1\ntap 543 437\nwait 3\nquit\n", home);
 
-		// After a restart the loadout shows the banked coins and a new run marks the best distance.
-		screens = Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 3\nscreen\ntap 1300 660\nwait 2\n" + Lift
-			+ string.Concat(Enumerable.Repeat("tap 200 400\nwait 0.5\nscreen\n", 12)) + "quit\n", home));
-		Assert.Contains("CCLabelTTF (693,712)  \"" + coins + "\"", screens[0]);
-		Assert.Contains(screens.Skip(1), s => s.Contains("\"Best\""));
+		// After the restart the next run marks the best distance; its game over banks its coins, and Retry
+		// leads to the loadout that shows them.
+		string[] screens = Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 3\nscreen\ntap 1300 660\nwait 2\nscreen\n" + Play
+			+ "screen\ntap 1250 660\nwait 3\nscreen\nquit\n", home));
+		const string LoadoutCoins = "CCLabelTTF \\(693,712\\)  \"(\\d+)\"";
+		int before = Number(screens[0], LoadoutCoins);
+		Assert.Contains("\"Best\"", screens[1]);
+		int coins = Number(screens[2], "CCLabelTTF \\(1080,183\\)  \"(\\d+)\"");
+		Assert.True(coins > 0);
+		Assert.Contains("ConsumablesMenu (", screens[3]);
+		Assert.Equal(before + coins, Number(screens[3], LoadoutCoins));
+		// The banked coins are kept in the savegame.
+		Assert.Equal(before + coins, Number(HostRun.Run("wait 6\ntap 1073 531\nwait 3\nscreen\nquit\n", home), LoadoutCoins));
 	}
 
 	[Fact]
