@@ -4,5 +4,3 @@ global using Cocos2D;
 global using CocosSharp;
 // The b2* physics types (stubs/Box2D); several game files name them with no using.
 global using Box2D;
-
-namespace CocosSharp { }

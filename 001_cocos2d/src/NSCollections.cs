@@ -243,7 +243,7 @@ public class NSArray : NSArray<object>
     }
     /// <summary>
     /// Returns null when the file is missing, the data does not parse, or the root of the property
-    /// list is not an array. The binary reader is used, so only binary property lists are handled.
+    /// list is not an array.
     /// </summary>
     public NSArray initWithContentsOfFile(string path)
     {

@@ -92,9 +92,9 @@ public static class ObjectExtensions
     public static bool respondsToSelector(this object o, SEL sel) { return ObjectRTTID.respondsToSelector(o, sel); }
     public static object performSelector(this object o, SEL sel, params object[] args) { return ObjectRTTID.performSelector(o, sel, args); }
     public static bool isKindOfClass(this object o, Type type) { return ObjectRTTID.isKindOfClass(o, type); }
-    public static Type @class(this object o) { return o.GetType(); }
+    public static Type @class(this object o) { return ObjectRTTID.@class(o); }
     public static object alloc(this Type type) { return ObjectRTTID.alloc(type); }
-    public static NSMethodSignature instanceMethodSignatureForSelector(this Type type, SEL sel) { return new NSMethodSignature(sel); }
+    public static NSMethodSignature instanceMethodSignatureForSelector(this Type type, SEL sel) { return ObjectRTTID.instanceMethodSignatureForSelector(type, sel); }
 
     public static bool isEqual(this object o, object other)
     {

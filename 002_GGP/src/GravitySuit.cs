@@ -48,8 +48,8 @@ public class GravitySuit : CCNode, RENRETIXAnimationProtocol, CCSchedulerUpdatab
 		
 		_suitAnimNode?.removeFromParentAndCleanup(true);
 		
-		// Balances the retain in init. Call prepareDeletion only once, since dealloc also calls
-		// it.
+		// Balances the retain in init. dealloc calls prepareDeletion again, when the node is
+		// already gone.
 		@global.SAFE_RELEASE_VAR(ref _suitAnimNode, false);
 	}
 	

@@ -15,7 +15,7 @@ namespace Cocos2D
         public int tag() { return tag_; }
         public void setTag(int tag) { tag_ = tag; }
 
-        public object Target { get { return target_; } set { target_ = value; } }
+        public object Target { get { return target_; } }
         public object OriginalTarget { get { return originalTarget_; } }
 
         public virtual void startWithTarget(object target)
@@ -59,9 +59,8 @@ namespace Cocos2D
     {
         protected float duration_;
 
-        public float Duration { get { return duration_; } set { duration_ = value; } }
+        public float Duration { get { return duration_; } }
         public float duration() { return duration_; }
-        public void setDuration(float d) { duration_ = d; }
     }
 
     /// <summary>

@@ -31,7 +31,6 @@ namespace cocos2d
 		}
 
 		public bool IsTouchEnabled { get { return isTouchEnabled_; } set { setIsTouchEnabled(value); } }
-		public bool isTouchEnabled() { return isTouchEnabled_; }
 		public virtual void setIsTouchEnabled(bool enabled)
 		{
 			if (isTouchEnabled_ == enabled)

@@ -356,12 +356,10 @@ namespace cocos2d
 	}
 
 	/// <summary>
-	/// A text menu item; only the shared font size is used.
+	/// A text menu item; the game sets only the shared font size, and makes no text items.
 	/// </summary>
 	public class CCMenuItemFont : CCMenuItem
 	{
-		static int fontSize_ = 32;
-
-		public static void setFontSize(int size) { fontSize_ = size; }
+		public static void setFontSize(int size) { }
 	}
 }

@@ -372,7 +372,7 @@ namespace cocos2d
 		}
 
 		/// <summary>
-		/// Calls update(float) every tick; the node must be a CCSchedulerUpdatable.
+		/// Calls update(float) every tick, through CCSchedulerUpdatable where the node implements it, else by selector.
 		/// </summary>
 		public void scheduleUpdate()
 		{

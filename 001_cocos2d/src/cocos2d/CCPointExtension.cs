@@ -55,10 +55,7 @@ namespace cocos2d
 		
 		public static CGRect Zero = new CGRect();
 		public static CGRect CGRectMake(float x, float y, float w, float h) { return new CGRect(x, y, w, h); }
-		/// <summary>
-		/// Points are pixels here (content scale 1), so the rect is returned as is.
-		/// </summary>
-		public CGRect CC_RECT_POINTS_TO_PIXELS() { return this; }
+		public CGRect CC_RECT_POINTS_TO_PIXELS() { return @global.CC_RECT_POINTS_TO_PIXELS(this); }
 		
 	}
 	

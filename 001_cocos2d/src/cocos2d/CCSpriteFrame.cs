@@ -61,22 +61,6 @@ namespace cocos2d
 		}
 
 		/// <summary>
-		/// Reads the plist and its texture, named by metadata/textureFileName or else the plist's
-		/// own name with .png.
-		/// </summary>
-		public void addSpriteFramesWithFile(string plist)
-		{
-			NSDictionary dict = NSDictionary.dictionaryWithContentsOfFile(CCFileUtils.fullPathFromRelativePath(plist));
-			NSDictionary metadata = dict.valueForKey("metadata") as NSDictionary;
-			string texturePath = metadata != null ? metadata.valueForKey("textureFileName") as string : null;
-			if (texturePath != null)
-				texturePath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(plist), texturePath);
-			else
-				texturePath = System.IO.Path.ChangeExtension(plist, ".png");
-			addSpriteFramesWithDictionary(dict, CCTextureCache.sharedTextureCache().addImage(texturePath), 1f);
-		}
-
-		/// <summary>
 		/// Each entry of "frames" gives frame "{{x,y},{w,h}}", offset "{x,y}", rotated and
 		/// sourceSize "{w,h}", all in texture pixels; scale turns pixels into points.
 		/// </summary>

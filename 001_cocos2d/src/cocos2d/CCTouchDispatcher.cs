@@ -37,8 +37,11 @@ namespace Cocos2D
         protected List<CCTargetedTouchHandler> targetedHandlers_ = new List<CCTargetedTouchHandler>();
         protected List<CCStandardTouchHandler> standardHandlers_ = new List<CCStandardTouchHandler>();
 
-        static readonly string[] touchSelectors = { "ccTouchBegan", "ccTouchMoved", "ccTouchEnded", "ccTouchCancelled" };
-        static readonly string[] touchesSelectors = { "ccTouchesBegan", "ccTouchesMoved", "ccTouchesEnded", "ccTouchesCancelled" };
+        static readonly ccTouchHandlerHelperData[] handlerHelperData = {
+            new ccTouchHandlerHelperData(new SEL("ccTouchesBegan"), new SEL("ccTouchBegan"), ccTouchSelectorFlag.ccTouchSelectorBeganBit),
+            new ccTouchHandlerHelperData(new SEL("ccTouchesMoved"), new SEL("ccTouchMoved"), ccTouchSelectorFlag.ccTouchSelectorMovedBit),
+            new ccTouchHandlerHelperData(new SEL("ccTouchesEnded"), new SEL("ccTouchEnded"), ccTouchSelectorFlag.ccTouchSelectorEndedBit),
+            new ccTouchHandlerHelperData(new SEL("ccTouchesCancelled"), new SEL("ccTouchCancelled"), ccTouchSelectorFlag.ccTouchSelectorCancelledBit) };
 
         public static CCTouchDispatcher sharedDispatcher()
         {
@@ -88,17 +91,17 @@ namespace Cocos2D
                     {
                         claimed = true;
                         if (phase != CCTouchDispatcher_enum0.ccTouchMoved) h.claimedTouches.removeObject(touch);
-                        var sel = new SEL(touchSelectors[idx]);
+                        var sel = handlerHelperData[idx].touchSel;
                         if (ObjectRTTID.respondsToSelector(h.@delegate, sel)) ObjectRTTID.performSelector(h.@delegate, sel, touch, @event);
                     }
                     if (claimed && h.swallowsTouches) set.removeObject(touch);
                 }
                 if (set.count() == 0) return;
             }
-            var flag = (ccTouchSelectorFlag)(1 << idx);
+            var flag = handlerHelperData[idx].type;
             foreach (var h in standardHandlers_.ToArray())
             {
-                if ((h.enabledSelectors & flag) != 0) ObjectRTTID.performSelector(h.@delegate, new SEL(touchesSelectors[idx]), set, @event);
+                if ((h.enabledSelectors & flag) != 0) ObjectRTTID.performSelector(h.@delegate, handlerHelperData[idx].touchesSel, set, @event);
             }
         }
 

@@ -1,7 +1,0 @@
-public static class CCNode_Extensions
-{
-    public static void removeFromParentAndCleanup(CCNode node, bool cleanup)
-    {
-        node.removeFromParentAndCleanup(cleanup);
-    }
-}
