@@ -48,11 +48,6 @@ namespace Microsoft.Phone.Controls
 		{
 			OnBackKeyPress(e);
 		}
-
-		internal void RaiseOrientationChanged(OrientationChangedEventArgs e)
-		{
-			OnOrientationChanged(e);
-		}
 	}
 
 	public class JournalEntry
@@ -132,14 +127,6 @@ namespace Microsoft.Phone.Controls
 				page.RaiseBackKeyPress(e);
 			return !e.Cancel;
 		}
-
-		/// <summary>Called by the host when the device turns.</summary>
-		public void ChangeOrientation(PageOrientation orientation)
-		{
-			var page = Content as PhoneApplicationPage;
-			if (page != null)
-				page.RaiseOrientationChanged(new OrientationChangedEventArgs(orientation));
-		}
 	}
 }
 
@@ -180,13 +167,6 @@ namespace Microsoft.Phone.Shell
 		{
 			if (Launching != null)
 				Launching(this, new LaunchingEventArgs());
-		}
-
-		/// <summary>Called by the host when the app comes back to the foreground.</summary>
-		public void RaiseActivated()
-		{
-			if (Activated != null)
-				Activated(this, new ActivatedEventArgs());
 		}
 
 		/// <summary>Called by the host when the app goes to the background.</summary>

@@ -140,11 +140,11 @@ namespace Windows.Graphics.Display
 	[System.Flags]
 	public enum DisplayOrientations { Landscape = 1, LandscapeFlipped = 4 }
 
-	/// <summary>The host's screen: drawn 1:1 in landscape unless the host says otherwise.</summary>
+	/// <summary>The host's screen: drawn 1:1 in landscape.</summary>
 	public static class DisplayProperties
 	{
-		public static ResolutionScale ResolutionScale { get; set; } = ResolutionScale.Scale100Percent;
-		public static DisplayOrientations CurrentOrientation { get; set; } = DisplayOrientations.Landscape;
+		public static ResolutionScale ResolutionScale { get; } = ResolutionScale.Scale100Percent;
+		public static DisplayOrientations CurrentOrientation { get; } = DisplayOrientations.Landscape;
 	}
 }
 

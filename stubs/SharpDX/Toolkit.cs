@@ -71,6 +71,9 @@ namespace SharpDX.Toolkit
 			IsActive = true;
 			Initialize();
 			LoadContent();
+			// The page's window is active from the start, and inactive when the phone deactivates the app.
+			Microsoft.Phone.Shell.PhoneApplicationService.Current.Deactivated += (sender, args) => OnDeactivated(sender, args);
+			OnActivated(this, EventArgs.Empty);
 		}
 
 		/// <summary>One frame: Update then Draw, the game time advancing exactly 1/60 s.</summary>

@@ -1,8 +1,8 @@
 // Stand-in for the Xbox Live Extensions for Windows Phone 8 (Microsoft.Xbox): sign-in, achievements,
 // leaderboards, marketplace and the library's strings. Plain and offline: sign-in completes at once
-// with one local user; achievements and leaderboard results are what the game posted in this run,
-// kept in memory; the marketplace is unpaid: no offers, no receipts, no asset balances, and a
-// purchase page closes without buying. Every call completes at once.
+// with one local user; unlocks and results are accepted and kept nowhere, so there are no achievements
+// and the leaderboards are empty; the marketplace is unpaid: no offers, no receipts, no asset balances,
+// and a purchase page closes without buying. Every call completes at once.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,12 +44,6 @@ namespace Microsoft.Xbox
 			Console.WriteLine("Xbox games application: " + action);
 			return AsyncInfo.FromTask(Task.CompletedTask);
 		}
-
-		/// <summary>The one local user's name, shown on leaderboards.</summary>
-		internal static string Gamertag
-		{
-			get { return Environment.UserName; }
-		}
 	}
 
 	public static class ResourceLoader
@@ -63,38 +57,27 @@ namespace Microsoft.Xbox
 
 	public class User
 	{
-		/// <summary>Achievement ids unlocked in this run, in order; one local user, so shared.</summary>
-		static readonly List<uint> unlocked_ = new List<uint>();
-
 		public UserIdentity Identity
 		{
 			get { return XboxLIVEService.SignedInUserIdentity; }
 		}
 
-		/// <summary>The unlocked achievements, from startIndex on, at most maxItems.</summary>
+		/// <summary>None: the title's achievements are not known here.</summary>
 		public IAsyncOperation<AchievementCollection> GetAchievementsAsync(uint startIndex, uint maxItems, bool unlockedOnly, object filter)
 		{
-			List<Achievement> items;
-			lock (unlocked_)
-				items = unlocked_.Skip((int)startIndex).Take((int)maxItems).Select(id => new Achievement(id)).ToList();
-			return AsyncInfo.FromResult(new AchievementCollection(items));
+			return AsyncInfo.FromResult(new AchievementCollection(new List<Achievement>()));
 		}
 
 		public IAsyncAction UnlockAchievementAsync(uint id)
 		{
-			lock (unlocked_)
-				if (!unlocked_.Contains(id))
-					unlocked_.Add(id);
 			return AsyncInfo.FromTask(Task.CompletedTask);
 		}
 	}
 
-	/// <summary>An unlocked achievement; the title's texts, pictures and scores are not known here.</summary>
 	public class Achievement
 	{
-		internal Achievement(uint id)
+		Achievement()
 		{
-			Id = id;
 		}
 
 		public uint Id { get; private set; }
@@ -124,38 +107,15 @@ namespace Microsoft.Xbox.Leaderboards
 
 	public class LeaderboardService
 	{
-		/// <summary>The local user's result on each leaderboard id.</summary>
-		static readonly Dictionary<uint, long> results_ = new Dictionary<uint, long>();
-
-		/// <summary>With Minimum a result replaces the kept one only when lower.</summary>
 		public IAsyncAction PostResultAsync(uint leaderboardId, LeaderboardAggregation aggregation, long value)
 		{
-			lock (results_)
-			{
-				long kept;
-				if (!results_.TryGetValue(leaderboardId, out kept) || value < kept)
-					results_[leaderboardId] = value;
-			}
 			return AsyncInfo.FromTask(Task.CompletedTask);
 		}
 
-		/// <summary>One row, the local user's, once a result was posted to that leaderboard.</summary>
+		/// <summary>Empty: no results are kept here.</summary>
 		public IAsyncOperation<Leaderboard> GetLeaderboardAsync(uint skipItems, uint maxItems, uint leaderboardId, bool includeUser, uint[] columnIds, object filter)
 		{
-			var rows = new List<LeaderboardRow>();
-			lock (results_)
-			{
-				long kept;
-				if (results_.TryGetValue(leaderboardId, out kept))
-					rows.Add(new LeaderboardRow(XboxLIVEService.Gamertag, kept.ToString(System.Globalization.CultureInfo.InvariantCulture)));
-			}
-			var board = new Leaderboard
-			{
-				TotalRecords = (uint)rows.Count,
-				UserList = rows.Skip((int)skipItems).Take((int)maxItems).ToList(),
-				UserRow = rows.FirstOrDefault()
-			};
-			return AsyncInfo.FromResult(board);
+			return AsyncInfo.FromResult(new Leaderboard { UserList = new List<LeaderboardRow>() });
 		}
 	}
 
@@ -171,10 +131,8 @@ namespace Microsoft.Xbox.Leaderboards
 
 	public class LeaderboardRow
 	{
-		internal LeaderboardRow(string gamertag, string rating)
+		LeaderboardRow()
 		{
-			Gamertag = gamertag;
-			Rating = rating;
 		}
 
 		public string Gamertag { get; private set; }

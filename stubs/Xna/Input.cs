@@ -23,15 +23,10 @@ namespace Microsoft.Xna.Framework.Input
 
 	public static class GamePad
 	{
-		/// <summary>
-		/// The hardware Back key, set by the host program (Pressed while held); read as player One's
-		/// Back button.
-		/// </summary>
-		public static ButtonState BackButton { get; set; }
-
+		/// <summary>No pad: the phone's Back key reaches the page instead.</summary>
 		public static GamePadState GetState(PlayerIndex playerIndex)
 		{
-			return new GamePadState(new GamePadButtons(playerIndex == PlayerIndex.One ? BackButton : ButtonState.Released));
+			return new GamePadState(new GamePadButtons(ButtonState.Released));
 		}
 	}
 }

@@ -10,12 +10,8 @@ namespace Microsoft.Xna.Framework
 		public float Y;
 
 		public static readonly Vector2 Zero = new Vector2(0f, 0f);
-		public static readonly Vector2 One = new Vector2(1f, 1f);
-		public static readonly Vector2 UnitX = new Vector2(1f, 0f);
-		public static readonly Vector2 UnitY = new Vector2(0f, 1f);
 
 		public Vector2(float x, float y) { X = x; Y = y; }
-		public Vector2(float value) { X = value; Y = value; }
 
 		public float Length() { return (float)Math.Sqrt(X * X + Y * Y); }
 		public float LengthSquared() { return X * X + Y * Y; }
@@ -26,14 +22,8 @@ namespace Microsoft.Xna.Framework
 			if (l == 0f) return;
 			X /= l; Y /= l;
 		}
-		public static Vector2 Normalize(Vector2 v) { v.Normalize(); return v; }
 
 		public static float Dot(Vector2 a, Vector2 b) { return a.X * b.X + a.Y * b.Y; }
-		public static float Distance(Vector2 a, Vector2 b) { return (a - b).Length(); }
-		public static float DistanceSquared(Vector2 a, Vector2 b) { return (a - b).LengthSquared(); }
-		public static Vector2 Min(Vector2 a, Vector2 b) { return new Vector2(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y)); }
-		public static Vector2 Max(Vector2 a, Vector2 b) { return new Vector2(Math.Max(a.X, b.X), Math.Max(a.Y, b.Y)); }
-		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { return a + (b - a) * t; }
 
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.X + b.X, a.Y + b.Y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.X - b.X, a.Y - b.Y); }
