@@ -16,6 +16,12 @@ static class HostRun
 		return Directory.CreateTempSubdirectory("home").FullName;
 	}
 
+	// The screens of one run, split at each "music:" line that ends a screen.
+	public static string[] Screens(string output)
+	{
+		return output.Split(new[] { "\nmusic: " }, System.StringSplitOptions.None);
+	}
+
 	public static string Run(string input, string home = null)
 	{
 		home = home ?? NewHome();

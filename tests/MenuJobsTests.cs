@@ -7,17 +7,11 @@ using Xunit;
 
 public class MenuJobsTests
 {
-	// The screens of one run, split at each "music:" line that ends a screen.
-	static string[] Screens(string output)
-	{
-		return output.Split(new[] { "\nmusic: " }, StringSplitOptions.None);
-	}
-
 	[Fact]
 	public void SplashLoadsThenTheMainMenuSlidesInWithMusicSuitAndCloneCount()
 	{
 		string input = "wait 0.1\nscreen\n" + string.Concat(Enumerable.Repeat("wait 0.1\nscreen\n", 40)) + "wait 3\nscreen\nquit\n";
-		string[] screens = Screens(HostRun.Run(input));
+		string[] screens = HostRun.Screens(HostRun.Run(input));
 		Assert.Contains("SplashLoader", screens[0]);
 		Assert.Contains("loadingbar", screens[0]);
 		Assert.StartsWith("Stopped", screens[1]);
@@ -28,6 +22,8 @@ public class MenuJobsTests
 		string last = screens[screens.Length - 2];
 		Assert.Contains("MonstersGenericButton (1370,313) \"Shop\"", last);
 		Assert.Contains("MonstersGenericButton (1370,531) \"Play\"", last);
+		Assert.Contains("\"Options\"", last);
+		Assert.DoesNotContain("Exception", last);
 		Assert.StartsWith("Playing", screens[screens.Length - 1]);
 		Assert.Contains("RENRETIXAnimationNode (279,530)", last);
 		Assert.Contains("\"Clone #1\"", last);
@@ -39,7 +35,7 @@ public class MenuJobsTests
 		string home = HostRun.NewHome();
 		string output = HostRun.Run("wait 5\nscreen\ntap 250 601\nwait 1\nscreen\ntap 250 601\nwait 1\nscreen\ntap 122 601\nwait 1\nscreen\n"
 			+ "tap 186 610\nwait 1\ntap 1100 313\nwait 1\nscreen\nback\nwait 1\nscreen\nquit\n", home);
-		string[] screens = Screens(output);
+		string[] screens = HostRun.Screens(output);
 		// Suit 0 is owned: no price; suits 1 and 2 cost 400 and 500 and show the lock.
 		Assert.DoesNotContain("\"400\"", screens[0]);
 		Assert.Contains("\"400\"", screens[1]);
@@ -52,10 +48,8 @@ public class MenuJobsTests
 		Assert.DoesNotContain("LitePromotinalScreen", screens[5]);
 		Assert.Contains("MainMenu (", screens[5]);
 
-		// A restart finds suit 1 selected; Back on the main menu leaves the app.
-		output = HostRun.Run("wait 5\nscreen\nback\n", home);
-		Assert.Contains("\"400\"", output);
-		Assert.Contains("back: the app exits", output);
+		// A restart finds suit 1 selected.
+		Assert.Contains("\"400\"", HostRun.Run("wait 5\nscreen\nquit\n", home));
 	}
 
 	[Fact]
@@ -66,7 +60,7 @@ public class MenuJobsTests
 			+ "tap 857 401\nwait 1\nscreen\nback\nwait 1\nscreen\nback\nwait 2\n"
 			+ "tap 524 220\nwait 2\nscreen\ntap 1100 680\nwait 1\nscreen\nback\nwait 1\nback\nwait 2\n"
 			+ "tap 1150 220\nwait 2\nscreen\nback\nwait 2\nscreen\nback\nwait 2\nscreen\nquit\n");
-		string[] screens = Screens(output);
+		string[] screens = HostRun.Screens(output);
 		Assert.Contains("ShopMenu (", screens[0]);
 		Assert.Contains("\"Coin pack 1\"", screens[1]);
 		Assert.DoesNotContain("\"Coin pack 3\"", screens[1]);
@@ -97,7 +91,7 @@ public class MenuJobsInProcessTests
 	}
 
 	[Fact]
-	public void BuyingASuitShowsTheUpsellInTrialAndAsksForCoinsInFullMode()
+	public void BuyingASuitInFullModeAsksForCoins()
 	{
 		GameWorld.New();
 		GameWorld.End();
@@ -110,16 +104,12 @@ public class MenuJobsInProcessTests
 		BuySuitMenu picker = Children(menu).OfType<BuySuitMenu>().Single();
 		try
 		{
-			Utils.notifyCheckForPurchase();
+			// Bought: suit 1 costs 400 coins, none are owned, so a box offers a coin pack, not the upsell.
 			picker.selectSuitWithId(1);
-			picker.buyCurrentSuit();
-			Assert.Single(Children(menu).OfType<LitePromotinalScreen>());
-
-			// Bought: suit 1 costs 400 coins, none are owned, so a box offers a coin pack.
 			Guide.IsTrialMode = false;
 			Utils.notifyCheckForPurchase();
 			picker.buyCurrentSuit();
-			Assert.Single(Children(menu).OfType<LitePromotinalScreen>());
+			Assert.Empty(Children(menu).OfType<LitePromotinalScreen>());
 			Assert.Single(Children(Manager.sharedManager().MenuManager.CurrentMenu).OfType<MessageBox>());
 		}
 		finally

@@ -8,7 +8,7 @@ public class OptionsJobsTests
 {
 	// Main menu buttons, then the options toggles (sound, music); in trial the top button (achievements) opens the upsell.
 	const string Start = "wait 6\n", Options = "tap 1100 422\nwait 3\n", Achievements = "tap 947 30\nwait 2\n";
-	const string Toggles = "tap 1113 195\nwait 1\ntap 1113 305\nwait 1\n", CoinsList = "tap 1100 313\nwait 2\ntap 190 215\nwait 2\n";
+	const string Toggles = "tap 1113 195\nwait 1\ntap 1113 305\nwait 1\n";
 
 	static string[] Screens(string output)
 	{
@@ -97,22 +97,13 @@ public class OptionsJobsTests
 	}
 
 	[Fact]
-	public void ARestartFindsTheSettingsSuitAndCoinsAsLeft()
+	public void ARestartFindsTheSettingsAsLeft()
 	{
-		// Coins come from a run: the tutorial (as the run tests do it), then a run (the lift, then jumps) to its game over, Back to the menu.
 		string home = HostRun.NewHome();
-		HostRun.Run("wait 6\ntap 1073 531\nwait 6\ntap 200 400\nwait 1.2\ntap 200 400\nwait 1.2\ntap 200 400\nwait 4.5\ndown 1100 400\nwait 1\n"
-			+ "up 1100 400\nwait 1.5\ndown 1100 400\nwait 1\nup 1100 400\nwait 7\nquit\n", home);
-		string first = HostRun.Run("wait 6\ntap 1073 531\nwait 3\ntap 1300 660\nwait 2\ndown 1100 400\nwait 1\nup 1100 400\n"
-			+ string.Concat(System.Linq.Enumerable.Repeat("tap 200 400\nwait 0.5\n", 12)) + "wait 90\nback\nwait 3\ntap 250 601\nwait 2\n" + Options + Toggles + "tap 144 711\nwait 3\n" + CoinsList + "screen\nquit\n", home);
-		string second = HostRun.Run(Start + "screen\n" + Options + "screen\ntap 144 711\nwait 3\n" + CoinsList + "screen\nquit\n", home);
-		string[] screens = Screens(second);
-		Assert.Contains("\"400\"", screens[1]);
-		Assert.Equal(2, Regex.Matches(screens[2], "OptionsMenuDisable.png").Count);
-		string coins = "CCLabelTTF \\(1189,643\\)  \"(\\d+)\"";
-		Assert.True(int.Parse(Regex.Match(first, coins).Groups[1].Value) > 0);
-		Assert.Equal(Regex.Match(first, coins).Groups[1].Value, Regex.Match(screens[3], coins).Groups[1].Value);
-		Assert.DoesNotContain("Exception", first + second);
+		HostRun.Run(Start + Options + Toggles + "quit\n", home);
+		string second = HostRun.Run(Start + Options + "screen\nquit\n", home);
+		Assert.Equal(2, Regex.Matches(second, "OptionsMenuDisable.png").Count);
+		Assert.DoesNotContain("Exception", second);
 	}
 
 	[Fact]

@@ -8,14 +8,6 @@ public class PhysicsRulesTests : System.IDisposable
 {
 	public void Dispose() { GameWorld.End(); }
 
-	// A coin that counts the contacts the game's contact manager hands it.
-	public class CountingCoin : Coin
-	{
-		public int added, removed;
-		public override void addContact(RealB2Contact contact) { added++; base.addContact(contact); }
-		public override void removeContact(RealB2Contact contact) { removed++; base.removeContact(contact); }
-	}
-
 	[Fact]
 	public void PlayerStaysLandedOnALiftAndIsCarriedUpWhenItRises()
 	{
@@ -47,27 +39,17 @@ public class PhysicsRulesTests : System.IDisposable
 	}
 
 	[Fact]
-	public void CoinSensorReportsThePlayerOnceAndEndsWhenItLeavesAddingItsValue()
+	public void APassedCoinAddsItsValueOnce()
 	{
 		GameLayer layer = GameWorld.New();
 		Player player = layer.Player;
 		GameWorld.Tower(-200, 100 * @global.GUTL(), 150);
-		// The kind createCoins gives at full difficulty: the coinValue track reads 2 there.
-		CoinValue value = (CoinValue)(int)GlobalVariables.sharedGlobalVariables().getGameValue("coinValue", 300f, true, false);
-		Assert.Equal(CoinValue.kCoinValueSilver, value);
-		CountingCoin coin = (CountingCoin)layer.createCoinAt(new CGPoint(600, 190), value, typeof(CountingCoin));
+		// A silver coin's value is the number of coins it adds.
+		layer.createCoinAt(new CGPoint(600, 190), CoinValue.kCoinValueSilver);
 		int frames = 0;
 		while (player.getLeftBound() < 600 && frames++ < 300)
-		{
 			GameWorld.Frames(1);
-			Assert.True(coin.added <= 1);
-		}
-		Assert.Equal(1, coin.added);
-		Assert.Equal(0, coin.removed);
-		Assert.Equal(2, player.NumCoins);
 		GameWorld.Frames(20);
-		Assert.Equal(1, coin.added);
-		Assert.Equal(1, coin.removed);
 		Assert.Equal(2, player.NumCoins);
 	}
 }

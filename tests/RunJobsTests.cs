@@ -16,11 +16,6 @@ public class RunJobsTests
 	// From the main menu of a home that has seen the tutorial: Play, then Start on the loadout.
 	const string StartRun = "wait 6\ntap 1073 531\nwait 3\ntap 1300 660\nwait 2\n";
 
-	static string[] Screens(string output)
-	{
-		return output.Split(new[] { "\nmusic: " }, StringSplitOptions.None);
-	}
-
 	static int Number(string screen, string pattern)
 	{
 		return int.Parse(Regex.Match(screen, pattern).Groups[1].Value);
@@ -41,7 +36,7 @@ public class RunJobsTests
 	public void TheFirstPlayShowsTheTutorialStepsInTurnThenTheStandardRun()
 	{
 		string home = HostRun.NewHome();
-		string[] screens = Screens(HostRun.Run(Tutorial + "wait 6\nscreen\nquit\n", home));
+		string[] screens = HostRun.Screens(HostRun.Run(Tutorial + "wait 6\nscreen\nquit\n", home));
 		Assert.Contains("\"Jumps: 0 / 3\"", screens[0]);
 		Assert.Contains("\"Lifts: 0 / 2\"", screens[1]);
 		Assert.Contains("\"You are ready. Run!\"", screens[2]);
@@ -60,7 +55,7 @@ public class RunJobsTests
 	[Fact]
 	public void PlayLaterOpensTheLoadoutWhoseListAndLockedSlotOpenTheUpsellAndStartRuns()
 	{
-		string[] screens = Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 3\nscreen\ntap 1112 402\nwait 1\nscreen\nback\nwait 1\nscreen\n"
+		string[] screens = HostRun.Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 3\nscreen\ntap 1112 402\nwait 1\nscreen\nback\nwait 1\nscreen\n"
 			+ "tap 245 133\nwait 1\nscreen\nback\nwait 1\ntap 1300 660\nwait 3\nscreen\nquit\n", HomeAfterTutorial()));
 		Assert.Contains("\"Powers\"", screens[0]);
 		Assert.DoesNotContain("LitePromotinalScreen", screens[0]);
@@ -75,7 +70,7 @@ public class RunJobsTests
 	public void ARunCountsDistanceAndCoinsUntilThePlayerFalls()
 	{
 		string home = HomeAfterTutorial();
-		string[] screens = Screens(HostRun.Run(StartRun + "screen\nwait 1\nscreen\n" + Play + "screen\nquit\n", home));
+		string[] screens = HostRun.Screens(HostRun.Run(StartRun + "screen\nwait 1\nscreen\n" + Play + "screen\nquit\n", home));
 		int first = Number(screens[0], HudDistance), second = Number(screens[1], HudDistance);
 		Assert.True(first > 0 && second > first);
 		Assert.Contains("Player (", screens[1]);
@@ -92,7 +87,7 @@ public class RunJobsTests
 	{
 		string home = HomeAfterTutorial();
 		// Back pauses, Back again counts down and goes on; the pause button, Restart and Yes begin again.
-		string[] screens = Screens(HostRun.Run(StartRun + "back\nwait 1\nscreen\nwait 1\nscreen\nback\nwait 3.5\nscreen\n"
+		string[] screens = HostRun.Screens(HostRun.Run(StartRun + "back\nwait 1\nscreen\nwait 1\nscreen\nback\nwait 3.5\nscreen\n"
 			+ "tap 1230 30\nwait 1\ntap 973 682\nwait 1\nscreen\ntap 543 437\nwait 2\nscreen\n"
 			+ "tap 1230 30\nwait 1\ntap 307 682\nwait 1\nscreen\ntap 543 437\nwait 3\nscreen\nquit\n", home));
 		Assert.Contains("\"Paused\"", screens[0]);
@@ -115,7 +110,7 @@ public class RunJobsTests
 
 		// After the restart the next run marks the best distance; its game over banks its coins, and Retry
 		// leads to the loadout that shows them.
-		string[] screens = Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 3\nscreen\ntap 1300 660\nwait 2\nscreen\n" + Play
+		string[] screens = HostRun.Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 3\nscreen\ntap 1300 660\nwait 2\nscreen\n" + Play
 			+ "screen\ntap 1250 660\nwait 3\nscreen\nquit\n", home));
 		const string LoadoutCoins = "CCLabelTTF \\(693,712\\)  \"(\\d+)\"";
 		int before = Number(screens[0], LoadoutCoins);
@@ -148,7 +143,7 @@ public class RunJobsTests
 	{
 		// Runs one after another, each left by Retry, until the three missions are done; the popup then holds the screen.
 		string runs = string.Concat(Enumerable.Repeat("tap 1300 660\nwait 2\n" + Play + "tap 1250 660\nwait 4\n", 16));
-		string[] screens = Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 3\n" + runs + "screen\ntap 896 637\nwait 4\nscreen\nquit\n", HomeAfterTutorial()));
+		string[] screens = HostRun.Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 3\n" + runs + "screen\ntap 896 637\nwait 4\nscreen\nquit\n", HomeAfterTutorial()));
 		Assert.Contains("LevelUpRewardPopup", screens[0]);
 		Assert.Contains("\"+ 1,000\"", screens[0]);
 		Assert.Contains("LevelUpMenu (", screens[1]);
@@ -179,7 +174,7 @@ public class RunJobsTests
 		// The tutorial revives its player, so a long wait in it adds up the play time the game saves.
 		string home = HostRun.NewHome();
 		// The final upsell counts down before Later is enabled; Later then leaves the run for the main menu.
-		string[] screens = Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 906\nscreen\nwait 8\nscreen\ntap 475 569\nwait 2\nscreen\nquit\n", home));
+		string[] screens = HostRun.Screens(HostRun.Run("wait 6\ntap 1073 531\nwait 906\nscreen\nwait 8\nscreen\ntap 475 569\nwait 2\nscreen\nquit\n", home));
 		Assert.Contains("\"Trial mode limit reached\"", screens[0]);
 		Assert.Matches("GenericButtonDisabledLeft.png\n(.*\n)*        CCLabelTTF \\([-\\d]+,\\d+\\)  \"[1-9]\"", screens[0]);
 		Assert.Contains("\"Buy\nLater\"", screens[1]);

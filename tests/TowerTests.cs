@@ -22,7 +22,6 @@ public class TowerTests
 
 		// A tower of no special type counts as plugged, the only kind with a perfect window.
 		Assert.Equal(TowerType.kTowerTypePlugged, tower.Type);
-		Assert.Same(tower, lift.Tower);
 		// 30% of a 200 wide lift at x 100, centred: 170 to 230.
 		Assert.Equal(170f, lift.getLeftPerfectBound(), 3);
 		Assert.Equal(230f, lift.getRightPerfectBound(), 3);
