@@ -111,6 +111,11 @@ public class NSFileManager : NSObject
             }
             else
             {
+                path = path.Replace("titlecontainer:", "");
+                if (path.StartsWith("\\"))
+                {
+                    path = path.Substring(1);
+                }
                 fileStream = Microsoft.Xna.Framework.TitleContainer.OpenStream(path);
             }
             return fileStream;
