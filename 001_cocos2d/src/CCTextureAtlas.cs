@@ -328,7 +328,7 @@ public class CCTextureAtlas : NSObject
 		totalQuads_ = (int) @global.MIN(totalQuads_, newCapacity);
 		capacity_ = (int)newCapacity;
 
-		quads_ = new VertexPositionColorTexture[capacity_ * 4];
+		System.Array.Resize(ref quads_, capacity_ * 4);
 		indices_ = new short[capacity_ * 6];
 
 		verticesModified = true;
