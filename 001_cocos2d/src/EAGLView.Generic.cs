@@ -193,8 +193,8 @@ public class EAGLView : UIView
 		BlendStateDescription desc = oldDesc; // copy while we modify.
 
 		// The blend settings are rewritten only when the color factors differ from the bound
-		// state. The new state is built from desc in either case.
-		if (oldDesc.RenderTarget[0].SourceBlend!=src || oldDesc.RenderTarget[0].DestinationBlend!=dest)
+		// state or blending is being turned on or off. The new state is built from desc in either case.
+		if (oldDesc.RenderTarget[0].SourceBlend!=src || oldDesc.RenderTarget[0].DestinationBlend!=dest || oldDesc.RenderTarget[0].IsBlendEnabled == (sfactor_ == -1 && dfactor_ == -1))
 		{
 			// Passing -1 for both factors turns blending off.
 			if (sfactor_ == -1 && dfactor_ == -1)
