@@ -166,7 +166,7 @@ public class GKAchievement : NSObject
     {
         if (XBoxLIVE.IsEnabled)
         {
-            if (achievement == null)
+            if (achievement == null && cachedAchievements != null)
             {
                 // Scan for the Xbox LIVE achievement with the same Key as the current identifier.
                 foreach (SharpDX.Xna.Framework.GamerServices.Achievement currentAchievement in cachedAchievements)
