@@ -60,7 +60,7 @@ public static class ObjectExtensions
         // Accepts "yes" and "no" in any case, as well as anything Convert.ToBoolean accepts.
         if (o is string && (o as string).ToLowerInvariant() == "no") return false;
         if (o is string && (o as string).ToLowerInvariant() == "yes") return true;
-        return Convert.ToBoolean(fixup(o), CultureInfo.InvariantCulture);
+        return Convert.ToBoolean(o is string ? o : fixup(o), CultureInfo.InvariantCulture);
     }
     public static float floatValue(this object o)
     {
