@@ -287,7 +287,15 @@ public class AchievementsScreen : XboxLiveScreen
             maxAchievements = 0;
             earnedAchievements = 0;
 
-            achievements = gamer.EndGetAchievements(result);
+            try
+            {
+                achievements = gamer.EndGetAchievements(result);
+            }
+            catch (Exception)
+            {
+                gamestate = GameState.Error;
+                return;
+            }
             for (int i = 0; i < achievements.Count; i++)
             {
                 SharpDX.Xna.Framework.GamerServices.Achievement achievement = achievements[i];

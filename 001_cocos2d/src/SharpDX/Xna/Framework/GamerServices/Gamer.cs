@@ -65,6 +65,8 @@ namespace SharpDX.Xna.Framework.GamerServices
     {
         public object AsyncState { get; set; }
 
+        public Exception Error { get; set; }
+
         public System.Threading.WaitHandle AsyncWaitHandle { get; set; }
 
         public bool CompletedSynchronously { get; set; }
@@ -118,13 +120,15 @@ namespace SharpDX.Xna.Framework.GamerServices
                     callback(new DummyIAsyncResult() { AsyncState = context });
                     return;
                 }
-                // On failure the exception is thrown inside the completion callback, and the
-                // callback passed in is never called.
-                throw pAsyncOp.ErrorCode;
+                // On failure the callback is called with the exception as Error, and
+                // EndGetAchievements rethrows it.
+                callback(new DummyIAsyncResult() { AsyncState = context, Error = pAsyncOp.ErrorCode });
             };
         }
         public List<Achievement> EndGetAchievements(IAsyncResult result)
         {
+            if (((DummyIAsyncResult)result).Error != null)
+                throw ((DummyIAsyncResult)result).Error;
             List<Achievement> achievements = new List<Achievement>();
             foreach (Microsoft.Xbox.Achievement pAchievement in cachedCollection.Items)
             {
