@@ -141,9 +141,18 @@ namespace cocos2d
 
         public override int GetHashCode()
         {
-            // Throws when the number was never given a value. Mixed-type equal values such as 1
-            // and 1.0f may hash differently, so hashed collections may not treat them as one key.
-            var result = _rawNumber.GetHashCode();
+            // A number never given a value hashes to 0. Numeric values hash through float so that
+            // mixed-type equal values such as 1 and 1.0f share a hash code.
+            if (_rawNumber == null)
+            {
+                return 0;
+            }
+            if (_rawNumber is bool)
+            {
+                return _rawNumber.GetHashCode();
+            }
+            float f = Convert.ToSingle(_rawNumber);
+            var result = (f == 0) ? 0 : f.GetHashCode();
             return result;
         }
 
