@@ -284,7 +284,7 @@ namespace cocos2d
         public static NSComparisonResult compare(this string a, string b, NSSearchOptions options)
         {
             // No option and unknown options both use culture-sensitive comparison; only
-            // NSNumericSearch compares ordinally.
+            // NSNumericSearch compares ordinally, with digit runs compared by numeric value.
             int result = 0;
             if (options == 0)
             {
@@ -292,7 +292,7 @@ namespace cocos2d
             }
             else if (options == NSSearchOptions.NSNumericSearch)
             {
-                result = string.CompareOrdinal(a, b);
+                result = compareNumeric(a, b);
             }
             else
             {
@@ -308,6 +308,47 @@ namespace cocos2d
                 return NSComparisonResult.NSOrderedDescending;
             }
             return NSComparisonResult.NSOrderedSame;
+        }
+
+        private static int compareNumeric(string a, string b)
+        {
+            if (a == null || b == null)
+            {
+                return string.CompareOrdinal(a, b);
+            }
+            int i = 0, j = 0;
+            while (i < a.Length && j < b.Length)
+            {
+                bool da = a[i] >= '0' && a[i] <= '9';
+                bool db = b[j] >= '0' && b[j] <= '9';
+                if (da && db)
+                {
+                    int si = i, sj = j;
+                    while (i < a.Length && a[i] >= '0' && a[i] <= '9') i++;
+                    while (j < b.Length && b[j] >= '0' && b[j] <= '9') j++;
+                    string na = a.Substring(si, i - si).TrimStart('0');
+                    string nb = b.Substring(sj, j - sj).TrimStart('0');
+                    if (na.Length != nb.Length)
+                    {
+                        return na.Length - nb.Length;
+                    }
+                    int c = string.CompareOrdinal(na, nb);
+                    if (c != 0)
+                    {
+                        return c;
+                    }
+                }
+                else
+                {
+                    if (a[i] != b[j])
+                    {
+                        return a[i] - b[j];
+                    }
+                    i++;
+                    j++;
+                }
+            }
+            return (a.Length - i) - (b.Length - j);
         }
 
         public static NSComparisonResult caseInsensitiveCompare(this string a, string b)
