@@ -72,7 +72,7 @@ namespace cocos2d
                 else if (string.IsNullOrEmpty(type))
                 {
                     // Only the fileName is specified, so we need to search
-                    fileName = contentDirectory + name;
+                    fileName = contentDirectory + fileName;
                     if (LocalizedFileExists(fileName, out _localizedFileName)) return _localizedFileName;
                 }
                 else
