@@ -90,7 +90,8 @@ namespace cocos2d
 			}
 			else
 			{
-				buttons.Add(cancelButtonTitle);
+				if (cancelButtonTitle != null)
+					buttons.Add(cancelButtonTitle);
 				foreach (string s in otherButtonTitles)
 				{
 					// Null titles are skipped.
