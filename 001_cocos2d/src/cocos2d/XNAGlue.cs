@@ -373,17 +373,17 @@ namespace Cocos2D
                 if (state == TouchState.Pressed)
                 {
                     mouseTouch.hasMoved = false;
-                    mouseTouch.initialX = mouseTouch.x;
-                    mouseTouch.initialY = mouseTouch.y;
+                    mouseTouch.initialX = mx;
+                    mouseTouch.initialY = my;
                 }
 
                 if (state == TouchState.Moved)
                 {
-                    if (Math.Abs(mouseTouch.initialX - mouseTouch.x) > 15)
+                    if (Math.Abs(mouseTouch.initialX - mx) > 15)
                     {
                         mouseTouch.hasMoved = true;
                     }
-                    if (Math.Abs(mouseTouch.initialY - mouseTouch.y) > 15)
+                    if (Math.Abs(mouseTouch.initialY - my) > 15)
                     {
                         mouseTouch.hasMoved = true;
                     }
