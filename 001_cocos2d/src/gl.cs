@@ -512,8 +512,8 @@ public static class gl
                 pointList = new Microsoft.Xna.Framework.Graphics.VertexPositionColorTexture[vertexCount];
             }
             // Rejects the draw when the last vertex's last component would pass the array end.
-            // This check leaves out vertexOffset.
-            if ((start + vertexCount - 1) * vertexStride + vertexComponents - 1 >= vertexData.Length)
+            // This check includes vertexOffset.
+            if ((start + vertexCount - 1) * vertexStride + vertexOffset + vertexComponents - 1 >= vertexData.Length)
             {
                 NSAssert(false, "gl.DrawArrays, start+vertexCount too big, ignoring draw call");
                 return; // Protect against out of bounds, muh.  This happens when draw stuff wants us to draw geometry from another array deeper in memory (sigh)
@@ -597,8 +597,8 @@ public static class gl
 
     public static void DrawTriangleStrip(Microsoft.Xna.Framework.Graphics.VertexPositionColorTexture[] points, int vertexCount, ref CCDXTextureAtlas dxTextureAtlas)
     {
-        // Unlike DrawArrays, a strip of exactly 3 vertices is skipped here too.
-        if (vertexCount <= 3) return;
+        // Like DrawArrays, a strip of fewer than 3 vertices is skipped here too.
+        if (vertexCount < 3) return;
         dxTextureAtlas.RenderTriangleStrip(points, vertexCount, textureBound);
     }
 
