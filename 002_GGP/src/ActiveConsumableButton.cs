@@ -254,10 +254,11 @@ public class ActiveConsumableButton : CCMenuItemSprite,PurchaseDelegate,RENRETIX
     }
     /// <summary>
     /// Setting true replaces any icon with a question mark. Setting false runs the full unlock, but
-    /// only if an icon exists, so an already open slot is left alone.
+    /// only if the slot was locked and an icon exists, so an already open slot is left alone.
     /// </summary>
     public void setLevelLocked(bool val)
     {
+        bool wasLevelLocked = _levelLocked;
         _levelLocked = val;
         if (val)
         {
@@ -271,7 +272,7 @@ public class ActiveConsumableButton : CCMenuItemSprite,PurchaseDelegate,RENRETIX
         }
         else
         {
-            if (_icon != null)
+            if (wasLevelLocked && _icon != null)
             {
                 unlockSlot();
             }
