@@ -109,12 +109,12 @@ public class ActiveConsumablesMenu:CCMenu
             activeB = _consumable1Btn;
             _consumable1Btn.addConsumable(c);
         }
-        else if (_consumable2Btn.Consumable == null && !_consumable2Btn.Locked)
+        else if (_consumable2Btn.Consumable == null && !_consumable2Btn.Locked && !_consumable2Btn.LevelLocked)
         {
             activeB = _consumable2Btn;
             _consumable2Btn.addConsumable(c);
         }
-        else if (_consumable3Btn.Consumable == null && !_consumable3Btn.Locked)
+        else if (_consumable3Btn.Consumable == null && !_consumable3Btn.Locked && !_consumable3Btn.LevelLocked)
         {
             activeB = _consumable3Btn;
             _consumable3Btn.addConsumable(c);
