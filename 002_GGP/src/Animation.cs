@@ -225,7 +225,8 @@ public class Animation: CCNode
 		}
 
 		// Update elapsedTime to only elapsed time for this loop
-		_elapsedTime -= loopCount * _loopTime;
+		if (_definition.IsLoopable)
+			_elapsedTime -= loopCount * _loopTime;
 
 		// The end callback runs on every tick after the first loop finishes, not only once.
 		if (animationOver)
