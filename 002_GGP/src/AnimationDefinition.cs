@@ -81,7 +81,7 @@ public class AnimationDefinition: NSObject
 					CCSpriteFrame frame = CCSpriteFrameCache.sharedSpriteFrameCache().spriteFrameByName(frameName);
 					
 					// Stops at the first missing frame, so _frames can end up shorter than
-					// _numFrames. getFrame at a later index would then go past the end.
+					// _numFrames. getFrame returns null for any index past the end of _frames.
 					if (frame == null) break;
 					
 					tmpArray.addObject(frame);
@@ -134,7 +134,7 @@ public class AnimationDefinition: NSObject
 	// Returns the CCSpriteFrame for the frame with the specified FrameNumber - returns null if no frame was found
 	public CCSpriteFrame getFrame(int currentFrameNumber)
 	{
-		if (currentFrameNumber < _numFrames)
+		if (currentFrameNumber < _frames.count())
 			return (CCSpriteFrame)_frames.objectAtIndex(currentFrameNumber);
 		
 		return null;
