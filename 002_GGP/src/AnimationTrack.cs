@@ -61,14 +61,14 @@ public class AnimationTrack : GameObject
 	}
 
 	/// <summary>
-	/// This overload ignores gameUnits and leaves _useGameUnits at its default, and it does not
-	/// reject a null dictionary.
+	/// This overload does not reject a null dictionary.
 	/// </summary>
 	public virtual object initWithDictionary(NSDictionary dic, string name, bool gameUnits)
 	{
 		if (base.init() != null)
 		{
 			loadPointsFromDictionary(dic, name);
+			_useGameUnits = gameUnits;
 		}
 		return this;
 	}
