@@ -41,14 +41,17 @@
 				base.ContentSize = new CGSize(500f, 100f);
 				// The size is kept so a track swapped in later gets the same dimensions.
 				this._backupSize = base.ContentSize;
-				this._track.setDimensions(base.ContentSize);
+				if (this._track != null)
+				{
+					this._track.setDimensions(base.ContentSize);
+				}
 				this.calcRectFromSize(base.ContentSize);
 				bool flag = obj != null;
 				if (flag)
 				{
 					Manager.sharedManager().GameLayer.registerGameObject(obj);
 				}
-				// Only the selector is registered here; no removal of this observer appears in
+				// Only the selector is registered here; this observer is removed again in
 				// dealloc.
 				NSNotificationCenter.defaultCenter().addObserver(this, new SEL("valuesChanged"), "DefaultVariablesChanged", null);
 			}
@@ -62,6 +65,7 @@
 
 		public override void dealloc()
 		{
+			NSNotificationCenter.defaultCenter().removeObserver(this);
 			ObjectExtensions.release<string>(this._trackName);
 			base.dealloc();
 		}
