@@ -1712,7 +1712,7 @@ public class CCTable : CCMenu
         
         var gridCenter = new CGPoint((mEndPoint.x - mStartPoint.x), (mEndPoint.y - mStartPoint.y));
         float val = ((pos.x - mStartPoint.x) * gridCenter.x + (pos.y - mStartPoint.y) * gridCenter.y) / (gridCenter.x * gridCenter.x + gridCenter.y * gridCenter.y);
-        bool belongsToGrid = val >= 0 || val <= 1;
+        bool belongsToGrid = val >= 0 && val <= 1;
         if (mPickRect.size.width > 0 && mPickRect.size.height > 0)
         {
             mInputOnTable = belongsToGrid && CC.CGRectContainsPoint(mPickRect, pos);
