@@ -163,18 +163,18 @@ public class CallbackButtonMenuItem : CCMenuItem, CCRGBAProtocol
 	public override void setContentSize(CGSize contentSize)
 	{
 		base.setContentSize(contentSize);
-		_rect = new CGRect(position_.x - contentSize_.width * anchorPointInPixels_.x, position_.y - contentSize_.height * anchorPointInPixels_.y, contentSize_.width, contentSize_.height);
+		_rect = new CGRect(position_.x - anchorPointInPixels_.x, position_.y - anchorPointInPixels_.y, contentSize_.width, contentSize_.height);
 	}
 
 	public override void setPosition(CGPoint position) {
 		base.setPosition(position);
-		_rect = new CGRect(position_.x - contentSize_.width * anchorPointInPixels_.x, position_.y - contentSize_.height * anchorPointInPixels_.y, contentSize_.width, contentSize_.height);
+		_rect = new CGRect(position_.x - anchorPointInPixels_.x, position_.y - anchorPointInPixels_.y, contentSize_.width, contentSize_.height);
 	}
 
 	public override void setAnchorPoint(CGPoint anchorPoint)
 	{
 		base.setAnchorPoint(anchorPoint);
-		_rect = new CGRect(position_.x - contentSize_.width * anchorPointInPixels_.x, position_.y - contentSize_.height * anchorPointInPixels_.y, contentSize_.width, contentSize_.height);
+		_rect = new CGRect(position_.x - anchorPointInPixels_.x, position_.y - anchorPointInPixels_.y, contentSize_.width, contentSize_.height);
 	}
 
 	public void setPositionFromSprite(CCSprite sprite)
