@@ -360,9 +360,9 @@ public class Coin : PhysicsObject, RENRETIXAnimationProtocol
 
     public override object copyWithZone(NSZone zone, b2World toWorld)
     {
-        // The copy is always built as a bronze coin in the new world; copyParametersFrom then sets
-        // the value, which leaves the body and visuals built for bronze.
-        Coin copiedObject = (Coin)(((Coin)ObjectRTTID.alloc(this.GetType())).initWithWorld(toWorld, base.Position, @delegate));
+        // The copy is built in the new world with this coin's value, so its body and visuals
+        // match it; copyParametersFrom then copies the remaining parameters.
+        Coin copiedObject = (Coin)(((Coin)ObjectRTTID.alloc(this.GetType())).initWithWorld(toWorld, base.Position, _value, @delegate));
         copiedObject.copyParametersFrom(this);
         return copiedObject;
     }
