@@ -189,11 +189,11 @@ public class Consumable: NSObject
 
 	/// <summary>
 	/// Level N reads entry N-1, so level 1 maps to index 0. With 3 entries, level 5 is clamped to
-	/// the last entry. Level 0 passes the first test and asks for index -1 cast to uint.
+	/// the last entry. Level 0 has no entry and gives 0.
 	/// </summary>
 	public float valueForLevel(int level)
 	{
-		if (level >= 0 && level <= _levels.count())
+		if (level >= 1 && level <= _levels.count())
 		{
 			return ((NSObject)_levels.objectAtIndex((uint)(level-1))).floatValue();
 		}
