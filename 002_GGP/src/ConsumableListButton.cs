@@ -367,7 +367,9 @@ public class ConsumableListButton : ListButton, PurchaseDelegate
 	
 	public void animationEnded(NSNotification notification)
 	{
-        // This needs a stored icon; the shown callers reach it only after storeAnimatedIcon.
+        // Every list button receives this notification; those without a stored icon have nothing to do.
+        if (null == _movableConsumableIcon)
+        { return; }
         _movableConsumableIcon.removeFromParentAndCleanup(true);
         @global.SAFE_RELEASE_VAR(ref _movableConsumableIcon);
 	}
