@@ -29,7 +29,7 @@ public class DangerTutorial : CCNode, CCSchedulerUpdatable
 			addChild(_arrow, 100001);
 			CGPoint pos = entity.Position;
 			// A HazardMother is pointed at up and to the left of its centre, 0.35 of the circle
-			// width off on each axis; an ElectrifiedTile at its left edge, 40 points below its y.
+			// width off on each axis; an ElectrifiedTile at its left edge, 40 points above its y.
 			if (entity is HazardMother)
 			{
 				HazardMother mother = (HazardMother)entity;
@@ -38,7 +38,7 @@ public class DangerTutorial : CCNode, CCSchedulerUpdatable
 			else if (entity is ElectrifiedTile)
 			{
 				ElectrifiedTile tile = (ElectrifiedTile)entity;
-				pos = new CGPoint(tile.LeftBound, tile.yPosition() - 40 * global.IPTL());
+				pos = new CGPoint(tile.LeftBound, tile.yPosition() + 40 * global.IPTL());
 			}
 			_arrow.Texture = (((ImageResource)(ResourceManager.sharedResourceManager().getResource("tutorialArrowsRed")))).Texture;
 			_arrow.Position = pos;
