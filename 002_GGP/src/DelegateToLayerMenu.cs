@@ -40,8 +40,12 @@ public class DelegateToLayerMenu : CCMenu
 	
 	public override void ccTouchEnded (UITouch touch, UIEvent @event)
 	{
+		// A menu hidden during the touch cancels it, so no hidden item fires and the menu waits again.
 		if(!this.Visible)
-		{return;}
+		{
+			ccTouchCancelled(touch, @event);
+			return;
+		}
 		if (_delegating)
 		_layer.ccTouchesEnded(NSSet.setWithObject(touch), @event);
 		
@@ -52,9 +56,7 @@ public class DelegateToLayerMenu : CCMenu
 	
 	public override void ccTouchCancelled (UITouch touch, UIEvent @event)
 	{
-		if(!this.Visible)
-		{return;}
-		if (_delegating)
+		if (_delegating && this.Visible)
 			_layer.ccTouchesCancelled(NSSet.setWithObject(touch), @event);
 		
 		base.ccTouchCancelled(touch, @event);
