@@ -53,7 +53,7 @@ public class FrameResource : ImageResource
         {
             if (!resourcesExist)
             {
-                if (Utils.isRetinaDisplay())
+                if (Utils.detectDevice() == DeviceType_.IPadRetinaDisplay)
                 {
                     pathToPng = Utils.sharedResourcePath(pure.stringByAppendingString("@2x~ipad.png"));
                     pathToPlist = Utils.sharedResourcePath(pure.stringByAppendingString("@2x~ipad.plist"));
