@@ -119,9 +119,6 @@ public class FramedSpriteTile : CCSprite
 				atlas.updateQuad(ref quad_, (uint)(index + count));
 				
 				count++;
-				// The break leaves the inner loop after one row, so only the j = 0 quad of each
-				// column is written.
-				break;
 			}
 		}
 		
@@ -486,10 +483,9 @@ public class FramedSprite : CCNode, CCRGBAProtocol
 		float middleH = _placeSprites[0,0].ContentSize.height;
 		
 		
-		// Unit 1 makes the rounded count multiply the raw repetition, so this is not rounded count
-		// times tile width.
-		float outW = middleW + calAproximatedSize(repetitionSize.width, preference, 1) * repetitionSize.width;
-		float outH = middleH + calAproximatedSize(repetitionSize.height, preference, 1) * repetitionSize.height;
+		// Rounded repetition count times the middle tile size.
+		float outW = middleW + calAproximatedSize(repetitionSize.width, preference, 1) * _placeSprites[1,1].ContentSize.width;
+		float outH = middleH + calAproximatedSize(repetitionSize.height, preference, 1) * _placeSprites[1,1].ContentSize.height;
 		
 		return new CGSize(outW + _placeSprites[2,0].ContentSize.width, outH + _placeSprites[0,2].ContentSize.height);
 	}
