@@ -142,7 +142,8 @@ public class GKPersistentScore : NSObject
 		if (isSubmitted() == false)
 		{
 			GKScore gkScore = new GKScore().initWithCategory(_leaderboardId).autorelease<GKScore>();
-			gkScore.Value = _currentScore;
+			long reportedScore = _currentScore;
+			gkScore.Value = reportedScore;
 
 			gkScore.reportScoreWithCompletionHandler((error) =>
 			{
@@ -153,7 +154,7 @@ public class GKPersistentScore : NSObject
 
 				// Runs only on a successful report, so a failed one leaves the score pending for
 				// the next submit.
-				_lastSubmitedScore = _currentScore;
+				_lastSubmitedScore = reportedScore;
 			});
 		}
 	}
