@@ -299,11 +299,11 @@ public class MessageBoxDescription : NSObject
             Text = (MessageBoxTextDescription)new MessageBoxTextDescription().initFromData((NSDictionary)data.objectForKey<object>("Text")).autorelease<object>();
 
             NSArray buttons1 = (NSArray)data.objectForKey<object>("Buttons");
-            // Without a "Buttons" entry the description stops here: selectors, frame sprite,
-            // borders, close button and the second row are all left unset.
+            // Without a "Buttons" entry the first row is empty; the remaining settings are still
+            // read below.
             if (buttons1 == null)
             {
-                return this;
+                buttons1 = NSArray.arrayWithArray(NSMutableArray.arrayWithCapacity(0));
             }
 
             NSMutableArray buttonDescriptionArray = NSMutableArray.arrayWithCapacity(buttons1.count());
