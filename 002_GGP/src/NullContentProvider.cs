@@ -373,7 +373,7 @@ public class NullContentProvider : NSObject, ContentProviderProtocol
                         node.addChild(container);
                         // Positions the container so the block of lines is vertically centred in
                         // the rect. Lines then stack downward from y 0.
-                        container.Position = new CGPoint(rect.origin.x + rect.size.width * 0.5f, rect.origin.y - rect.size.height * 0.5f + _minSize.height * 0.5f);
+                        container.Position = new CGPoint(rect.origin.x + _offset.x + rect.size.width * 0.5f, rect.origin.y + _offset.y - rect.size.height * 0.5f + _originalMinSize.height * 0.5f);
                         rect.origin = CGPoint.Zero;
 
                         // align all the lines to be centered
