@@ -81,6 +81,7 @@ public class ParallaxRENRETIXNode : RENRETIXAnimationNode, ParallaxItem {
             }
         }
         
+        if(found && _maxIndex > 0 && layout.vertices[_preprocessing._triangles[_aux[_maxIndex - 1]].right * 2] < relativePos) found = false;
         if(!found)
         {
             _maxIndex = 0;
@@ -144,6 +145,7 @@ public class ParallaxRENRETIXNode : RENRETIXAnimationNode, ParallaxItem {
             }
         }
         
+        if(found && _maxIndex < nVertices && layout.vertices[_preprocessing._triangles[_aux[_maxIndex]].left * 2] < relativePos) found = false;
         if(!found)
         {
             _maxIndex = nVertices - 1;
