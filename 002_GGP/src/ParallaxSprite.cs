@@ -62,7 +62,7 @@ public class ParallaxSprite : CCSprite, ParallaxItem {
         var isVisible = Visible;
         // Left edge in parent space, accounting for the anchor; with width 100, anchor 0.5 and x
         // 300 this gives 250.
-        var leftBound = Position.x - ContentSize.width * anchorPointInPixels_.x;
+        var leftBound = Position.x - anchorPointInPixels_.x;
         var rightBound = leftBound + ContentSize.width;
         
         if(pos > rightBound)
@@ -97,10 +97,9 @@ public class ParallaxSprite : CCSprite, ParallaxItem {
             cqt.tr.texCoords.u = cqtB.tr.texCoords.u;
             cqt.br.texCoords.u = cqtB.br.texCoords.u;
 
-            // Vertex x is local to the node; this matches the edge computed above only while the
-            // anchor x is 0.
-            cqt.tl.vertices.x = pos - Position.x;
-            cqt.bl.vertices.x = pos - Position.x;
+            // Vertex x is local to the node, measured from the left edge computed above.
+            cqt.tl.vertices.x = pos - leftBound;
+            cqt.bl.vertices.x = pos - leftBound;
             
             // Fraction of the width that is cut away; pos 275 on a 250..350 sprite gives 0.25, so
             // u moves a quarter of the way from the left u to the right u.
@@ -120,7 +119,7 @@ public class ParallaxSprite : CCSprite, ParallaxItem {
     public bool internalCutToTheRightOf(float pos)
     {
         var isVisible = Visible;
-        var leftBound = Position.x - ContentSize.width * anchorPointInPixels_.x;
+        var leftBound = Position.x - anchorPointInPixels_.x;
 
         if(pos < leftBound)
         {
