@@ -263,6 +263,7 @@ public class PhysicsObject : GameObject, NSCopying
     {
         if(!doingDealloc)
         {
+            base.cleanup();
             return;
         }
         if (body_ != null && world != null)
