@@ -953,8 +953,8 @@ public class Platform : PhysicsObject
                 et.debugDraw();
             }
         }
-        // Unlike the loop above, this dereferences _electrifiedTiles without a null check.
-        if (_electrifiedTiles.count() > 0)
+        // Like the loop above, this checks _electrifiedTiles for null before use.
+        if (_electrifiedTiles != null && _electrifiedTiles.count() > 0)
         {
             float left = _tower.getRedAreaLeftBound();
             float right = _tower.getRedAreaRightBound();
