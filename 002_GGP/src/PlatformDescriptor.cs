@@ -53,9 +53,9 @@ public class PlatformDescriptor : VisualDescriptor
         CCSpriteFrameCache.sharedSpriteFrameCache().addSpriteFrame(left, leftIdentifier);
 
         pointX += w;
-        // Example: trimmed width 90, left 20, right 20 and widthDiff 10 give a center of 40. Left
+        // Example: trimmed width 90, left 20, right 20 and widthDiff 10 give a center of 60. Left
         // and right widths too large for the image make this negative.
-        w = size.width - _leftWidth - _rightWidth - widthDiff;
+        w = size.width - _leftWidth - _rightWidth + widthDiff;
         CCSpriteFrame center = (CCSpriteFrame) CCSpriteFrame.frameWithTexture(artUnit, new CGRect(pointX, origin.y, w, 
             size.height), false, new CGPoint(0f, spriteFrame.OffsetInPixels.y), new CGSize(w , spriteFrame.OriginalSizeInPixels.height));
         string centerIdentifier = NSString.stringWithFormat("%@%@", _imgName, "_center.png");
