@@ -51,13 +51,16 @@ public class ResourceFactory : ResourceGroup
     public override void readParameters()
     {
         NSDictionary resources = (NSDictionary)_info.Parameters.objectForKey("resources");
-        // Unlike ResourceGroup, null lookups are added as they are, and a missing "resources"
+        // Null lookups are skipped, and a missing "resources"
         // entry fails.
         NSMutableArray arrayToSort = new NSMutableArray().initWithCapacity(resources.count());
         foreach (string key in resources.Keys)
         {
             Resource res = ResourceManager.sharedResourceManager().getResource(key);
-            arrayToSort.addObject(res);
+            if (res != null)
+            {
+                arrayToSort.addObject(res);
+            }
         }
         arrayToSort.sortUsingFunction((obj1, obj2, ptrCtx) => resourceCompare(obj1, obj2, ptrCtx), null);
         if (_resources != null)
