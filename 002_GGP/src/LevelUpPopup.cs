@@ -218,6 +218,9 @@ public class LevelUpPopup : CCColorLayer
 		// twice.
 		this._menu.setIsTouchEnabled(false);
 		SoundUtils.sharedSoundUtils().playEffect("clickIn");
-		this._finishInvocation.invoke();
+		if (this._finishInvocation != null)
+		{
+			this._finishInvocation.invoke();
+		}
 	}
 }

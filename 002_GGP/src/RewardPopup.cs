@@ -183,7 +183,10 @@ public class RewardPopup : CCLayer
 		SoundUtils.sharedSoundUtils().playEffect("clickIn");
 		// The loop sound fades only if playEffect returned a nonzero id; onExit does the same fade
 		// again.
-		this._finishInvocation.invoke();
+		if (this._finishInvocation != null)
+		{
+			this._finishInvocation.invoke();
+		}
 		if (this._loopId != 0)
 		{
 			SoundUtils.sharedSoundUtils().fadeEffectVolumeTo(0f, this._loopId, 0.4f);
@@ -288,11 +291,11 @@ public class RewardPopup : CCLayer
 		if (this._loopId != 0)
 		{
 			SoundUtils.sharedSoundUtils().fadeEffectVolumeTo(0f, this._loopId, 0.4f);
-			if (SoundUtils.sharedSoundUtils().MusicEnabled)
-			{
-				CCAction volumeAction = (CCAction)MusicVolumeTo.actionWithDuration(0.4f, this._prevBackgroundMusicVolume);
-				CCActionManager.sharedManager().addAction(volumeAction, (CCNode)SimpleAudioEngine.sharedEngine(), false);
-			}
+		}
+		if (SoundUtils.sharedSoundUtils().MusicEnabled)
+		{
+			CCAction volumeAction = (CCAction)MusicVolumeTo.actionWithDuration(0.4f, this._prevBackgroundMusicVolume);
+			CCActionManager.sharedManager().addAction(volumeAction, (CCNode)SimpleAudioEngine.sharedEngine(), false);
 		}
 		// The rays run their own actions, so they are stopped one by one in addition to this
 		// node's.
