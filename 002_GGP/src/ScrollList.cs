@@ -148,7 +148,7 @@ public class ScrollList : CCMenu
 	public void returnItemsToAcceptablePositionDown()
 	{
 		this._isDragging = true;
-		float num = this.calcMaxDragValue();
+		float num = Math.Max(0f, this.calcMaxDragValue());
 		// num2 is the overshoot past the bottom limit. For example, _drag=130 with a limit of 100
 		// moves items back by 30.
 		float num2 = this._drag - num;
@@ -191,7 +191,7 @@ public class ScrollList : CCMenu
 		}
 		else
 		{
-			if(this._drag > this.calcMaxDragValue())
+			if(this._drag > Math.Max(0f, this.calcMaxDragValue()))
 			{
 				this.returnItemsToAcceptablePositionDown();
 			}
@@ -278,6 +278,7 @@ public class ScrollList : CCMenu
 	
 	public override void ccTouchCancelled(UITouch touch, UIEvent @event)
 	{
+		base.ccTouchCancelled(touch, @event);
 		this.stopDragging();
 	}
 	
