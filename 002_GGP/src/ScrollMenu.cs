@@ -116,6 +116,8 @@ public class ScrollMenu : CCMenu
 		mStartLocation = CCDirector.sharedDirector().convertToGL(mStartLocation);
 		
 		mLastTouchTime = mTotalTime;
+		mLastTouchTimeDiff = 0.0f;
+		mLastTouchPosDiff = CGPoint.Zero;
 		
 		if (selectedItem_ != null)
 		{
@@ -192,7 +194,14 @@ public class ScrollMenu : CCMenu
 				{
 					selectedItem_.unselected();
 					selectedItem_ = itemTouched;
-					selectedItem_.selected();
+					if (selectedItem_ != null)
+					{
+						selectedItem_.selected();
+					}
+					else
+					{
+						state_ = MenuState.kMenuStateTouchedEmpty;
+					}
 				}
 				
 				// also save the touch time
