@@ -498,13 +498,13 @@ namespace SolteLix
 
             _registeredForConsumableNotification = true;
             NSNotificationCenter.defaultCenter().addObserver(this, new SEL("coinsTaken"), "consumableSelected", null);
+            _consumablesList.ViewChangedCallback.Target = this;
         }
 
         public void unregisterForConsumableNotification()
         {
             _registeredForConsumableNotification = false;
             NSNotificationCenter.defaultCenter().removeObserver(this, "consumableSelected", null);
-            _consumablesList.ViewChangedCallback.Target = null;
         }
 
         public void changeMenuStateTo(MenuGuyState state)
@@ -620,9 +620,10 @@ namespace SolteLix
             // bring Player back to back
             reorderChild(_menuGuy, 0);
 
-            // Dropping the selection observer also detaches the list's scroll callback, so the
+            // The selection observer is dropped and the list's scroll callback detached, so the
             // list can no longer call back into this scene.
             unregisterForConsumableNotification();
+            _consumablesList.ViewChangedCallback.Target = null;
 
             base.onExit();
         }
