@@ -60,11 +60,11 @@ public class SoundSequenceResource : SoundResource
     }
 
     /// <summary>
-    /// Returns the sound at the current index; after a full load that index equals the count.
+    /// Returns the sound at the current index; after a full load that index equals the count, so the last sound is returned.
     /// </summary>
     public override string getSoundName()
     {
-        return (string)_sounds.objectAtIndex(_currentSoundIndex);
+        return (string)_sounds.objectAtIndex(_currentSoundIndex < _sounds.count() ? _currentSoundIndex : _sounds.count() - 1);
     }
 
     public override int estimateResourceCount()
