@@ -371,9 +371,9 @@ public class SoundUtils : NSObject
         SoundResource resource = (SoundResource)ResourceManager.sharedResourceManager().getResource(file);
         string fileName = resource==null?null:resource.getSoundName();
         float minTime = resource==null?0:resource.minTime();
-        // An unknown resource leaves fileName null, so this returns before the fallback to the raw
-        // file name can apply.
-        if (fileName == null) return 0;
+        // A known resource with no sound name plays nothing; an unknown resource falls back to the
+        // raw file name below.
+        if (resource != null && fileName == null) return 0;
         
         if (resource == null)
         {
@@ -417,7 +417,7 @@ public class SoundUtils : NSObject
     {
         if (@delegate != null && @delegate.respondsToSelector(new SEL("soundEffectEnded")))
         {
-            CCActionManager.sharedManager().addAction((CCAction)CCSequence.actions(CCDelayTime.actionWithDuration(duration), CCCallFuncO.actionWithTarget(this, new SEL("soundEffectEnded"), soundName), null), @delegate, false);
+            CCActionManager.sharedManager().addAction((CCAction)CCSequence.actions(CCDelayTime.actionWithDuration(duration), CCCallFuncO.actionWithTarget(@delegate, new SEL("soundEffectEnded"), soundName), null), @delegate, false);
         }
     }
     public void invokeInvocation(NSInvocation inv)
