@@ -99,7 +99,7 @@ public class ThemeManager : NSObject
 
     /// <summary>
     /// Draws without repeats until a terminator's art width equals terminatorWidth. If none
-    /// matches, the index list runs out and the loop reads an index from an empty list.
+    /// matches, the last tower drawn is returned once the index list runs out.
     /// </summary>
     public TowerDescriptor getTowerDescForTheme(ThemeId theme, int widthGU, int terminatorWidth)
     {
@@ -128,7 +128,7 @@ public class ThemeManager : NSObject
             indexes.removeObjectAtIndex(idx);
             desc = (TowerDescriptor)towers.objectAtIndex(tgtIndex);
         }
-        while (desc.TerminatorDesc.ArtUnitSize.width != terminatorWidth);
+        while (desc.TerminatorDesc.ArtUnitSize.width != terminatorWidth && indexes.count() != 0);
 
         return desc;
     }
