@@ -1764,12 +1764,12 @@ public static class @global
     }
 
     /// <summary>
-    /// CLAMP expects min &lt;= max, so when end &lt; start the result is pinned to start by the
-    /// first test.
+    /// CLAMP expects min &lt;= max, so the bounds are ordered before clamping and end &lt; start
+    /// also works.
     /// </summary>
     public static float CLAMP_LERP(float start, float end, float factor)
     {
-        return CLAMP(LERP(start, end, factor), start, end);
+        return CLAMP(LERP(start, end, factor), MIN(start, end), MAX(start, end));
     }
 
     public static CGSize ccsz(float __WIDTH__, float __HEIGHT__)
