@@ -86,6 +86,8 @@ namespace std {
         /// Inserts other[begin..end) at location and keeps their order.
         /// </summary>
         public void insert(int location, vector<T> other, int begin, int end) {
+            if (data == null)
+                data = new List<T>();
             for (int i = begin; i < end; i++) {
                 data.Insert(location++, other[i]);
             }
