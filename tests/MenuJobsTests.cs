@@ -85,13 +85,13 @@ public class MenuJobsInProcessTests
 	static List<CCNode> Children(CCNode node)
 	{
 		List<CCNode> list = new List<CCNode>();
-		foreach (CCNode child in node.Children)
-			list.Add(child);
+		if (node.Children != null)
+			foreach (CCNode child in node.Children)
+				list.Add(child);
 		return list;
 	}
 
-	[Fact]
-	public void BuyingASuitInFullModeAsksForCoins()
+	static MainMenu MainMenu()
 	{
 		GameWorld.New();
 		GameWorld.End();
@@ -100,7 +100,20 @@ public class MenuJobsInProcessTests
 			new MyDLCManager(new Microsoft.Xna.Framework.Game());
 		while (!ResourceManager.sharedResourceManager().changeResource("Main_Menu")) { }
 		Manager.sharedManager().MenuManager.initMainMenu();
-		MainMenu menu = (MainMenu)Manager.sharedManager().MenuMaster.ActiveMenu;
+		return (MainMenu)Manager.sharedManager().MenuMaster.ActiveMenu;
+	}
+
+	static IEnumerable<CCNode> Descendants(CCNode node)
+	{
+		foreach (CCNode child in Children(node))
+			foreach (CCNode inner in Descendants(child).Prepend(child))
+				yield return inner;
+	}
+
+	[Fact]
+	public void BuyingASuitInFullModeAsksForCoins()
+	{
+		MainMenu menu = MainMenu();
 		BuySuitMenu picker = Children(menu).OfType<BuySuitMenu>().Single();
 		try
 		{
@@ -118,5 +131,48 @@ public class MenuJobsInProcessTests
 			Utils.notifyCheckForPurchase();
 			Savegame.sharedSavegame().SuitId = 0;
 		}
+	}
+
+	[Fact]
+	public void ConsumableEquippedInFullModeFliesIntoTheFirstSlot()
+	{
+		MainMenu();
+		CCNode master = (CCNode)Manager.sharedManager().MenuMaster;
+		master.onEnter();
+		Guide.IsTrialMode = false;
+		Utils.notifyCheckForPurchase();
+		try
+		{
+			Manager.sharedManager().MenuMaster.switchToConsumablesMenuWithOrientation(MenuMovementOrientation.kMenuMovementBottomToTop, 0f);
+			GameWorld.Frames(60);
+			CCNode loadout = (CCNode)Manager.sharedManager().MenuMaster.ActiveMenu;
+			ConsumableListButton item = Descendants(loadout).OfType<ConsumableListButton>().First();
+			item.Consumable.increaseStock();
+			// Every list button hears the end of the icon's flight; only the pressed one holds the icon.
+			item.buttonPressed(null);
+			GameWorld.Frames(60);
+			ActiveConsumableButton slot = Descendants(loadout).OfType<ActiveConsumableButton>().First();
+			Assert.Same(item.Consumable, slot.Consumable);
+			Assert.False(slot.Locked);
+		}
+		finally
+		{
+			Guide.IsTrialMode = true;
+			Utils.notifyCheckForPurchase();
+			Manager.sharedManager().ConsumablesManager.clearActiveConsumables();
+			master.onExit();
+		}
+	}
+
+	[Fact]
+	public void APopupFrameTallerThanOneTileFillsEveryRow()
+	{
+		GameWorld.New();
+		GameWorld.End();
+		// As LitePromotinalScreen's frame: the middle and side tiles repeat down as well as across.
+		FramedSprite frame = FramedSpriteCache.sFramedSpriteWithName("FramedSprite1Desc");
+		frame.requestSize(new CGSize(600, 400), 1);
+		Assert.True(frame.atlas().capacity > 9);
+		Assert.Equal(frame.atlas().capacity, frame.atlas().totalQuads);
 	}
 }
