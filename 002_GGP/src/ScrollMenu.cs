@@ -255,7 +255,7 @@ public class ScrollMenu : CCMenu
 		
 		foreach (CCMenuItem item in (NSArray<CCNode>)children_)
 		{
-			// ignore invisible and disabled items: issue #779, #866
+			// ignore invisible and disabled items
 			if (((CCNode)item).visible() && item.isEnabled())
 			{
 				CGPoint local = ((CCNode)item).convertToNodeSpace(touchLocation);
