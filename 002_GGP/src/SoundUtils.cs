@@ -447,12 +447,12 @@ public class SoundUtils : NSObject
     /// </summary>
     public void setEffectGain(int effect, float gain)
     {
-        @global.alSourcef(effect, 0, gain);
+        @global.alSourcef(effect, @global.AL_GAIN, gain);
     }
     public float getEffectGain(int effect)
     {
         float outV = 0;
-        @global.alGetSourcef(effect, 0, ref outV);
+        @global.alGetSourcef(effect, @global.AL_GAIN, ref outV);
         return outV;
     }
     public void onMusicFinishedPlaying()
