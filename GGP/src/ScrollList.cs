@@ -73,14 +73,13 @@ public class ScrollList : CCMenu
 	
 	public bool isItemInViewingArea(CCMenuItem item)
 	{
-		CGRect cGRect = item.rect();
+		CGRect itemRect = item.rect();
 		CGPoint position = base.Position;
 		// An item counts as visible if either its bottom or its top edge lies inside the viewing
 		// rect. A partly shown item therefore stays enabled.
-		CGPoint cgPoint = NSObject.ccpAdd(cGRect.origin, position);
-		CGPoint cgPoint2 = NSObject.ccpAdd(new CGPoint(cGRect.origin.x, cGRect.origin.y + cGRect.size.height), position);
-		bool result = NSObject.CGRectContainsPoint(this._totalRect, cgPoint) || NSObject.CGRectContainsPoint(this._totalRect, cgPoint2);
-		return result;
+		CGPoint bottomLeft = NSObject.ccpAdd(itemRect.origin, position);
+		CGPoint topLeft = NSObject.ccpAdd(new CGPoint(itemRect.origin.x, itemRect.origin.y + itemRect.size.height), position);
+		return NSObject.CGRectContainsPoint(this._totalRect, bottomLeft) || NSObject.CGRectContainsPoint(this._totalRect, topLeft);
 	}
 	
 	public void update(float dt)
@@ -130,7 +129,6 @@ public class ScrollList : CCMenu
 			// stacks on a move still in progress.
 			if(current.numberOfRunningActions() == 0)
 			{
-				CCMenuItem cCMenuItem = current;
 				object[] paramArray = new object[]
 				{
 					CCCallFunc.actionWithTarget(this, new SEL("stopDragging")),
@@ -138,7 +136,7 @@ public class ScrollList : CCMenu
 				};
 				// Moving by -_drag undoes the whole overshoot above the start. stopDragging runs
 				// when each item finishes, which clears _isDragging.
-				cCMenuItem.runAction(CCSequence.actions((CCFiniteTimeAction)CCMoveBy.actionWithDuration(0.3f, new CGPoint(0f, -this._drag)), paramArray));
+				current.runAction(CCSequence.actions((CCFiniteTimeAction)CCMoveBy.actionWithDuration(0.3f, new CGPoint(0f, -this._drag)), paramArray));
 			}
 		}
 		this._drag = 0f;
@@ -148,26 +146,25 @@ public class ScrollList : CCMenu
 	public void returnItemsToAcceptablePositionDown()
 	{
 		this._isDragging = true;
-		float num = Math.Max(0f, this.calcMaxDragValue());
-		// num2 is the overshoot past the bottom limit. For example, _drag=130 with a limit of 100
-		// moves items back by 30.
-		float num2 = this._drag - num;
+		float maxDrag = Math.Max(0f, this.calcMaxDragValue());
+		// The overshoot past the bottom limit. For example, _drag=130 with a limit of 100 moves
+		// items back by 30.
+		float overshoot = this._drag - maxDrag;
 		foreach(CCMenuItem current in this.children_)
 		{
 			if(current.numberOfRunningActions() == 0)
 			{
-				CCMenuItem cCMenuItem = current;
 				object[] paramArray = new object[]
 				{
 					CCCallFunc.actionWithTarget(this, new SEL("stopDragging")),
 					null
 				};
-				cCMenuItem.runAction(CCSequence.actions((CCFiniteTimeAction)CCMoveBy.actionWithDuration(0.3f, new CGPoint(0f, -num2)), paramArray));
+				current.runAction(CCSequence.actions((CCFiniteTimeAction)CCMoveBy.actionWithDuration(0.3f, new CGPoint(0f, -overshoot)), paramArray));
 			}
 		}
 		// _drag is set to its resting value at once, even though the items are still animating
 		// toward it.
-		this._drag = num;
+		this._drag = maxDrag;
 		this.updateItemVisibility();
 	}
 	
@@ -205,12 +202,10 @@ public class ScrollList : CCMenu
 	public void dragButtons(float offset)
 	{
 		this._drag += offset;
-		int num = 0;
 		foreach(CCMenuItem current in this.children_)
 		{
 			float y = current.Position.y + offset;
 			current.Position = new CGPoint(current.Position.x, y);
-			num++;
 		}
 		this.updateItemVisibility();
 		this.handleScrollerDrag();
@@ -218,12 +213,12 @@ public class ScrollList : CCMenu
 	
 	public override bool ccTouchBegan(UITouch touch, UIEvent @event)
 	{
-		CGPoint cGPoint = touch.locationInView(touch.view());
-		cGPoint = CCDirector.sharedDirector().convertToGL(cGPoint);
+		CGPoint location = touch.locationInView(touch.view());
+		location = CCDirector.sharedDirector().convertToGL(location);
 		bool result;
-		if(NSObject.CGRectContainsPoint(this._totalRect, cGPoint))
+		if(NSObject.CGRectContainsPoint(this._totalRect, location))
 		{
-			this._firstTouch = cGPoint;
+			this._firstTouch = location;
 			result = base.ccTouchBegan(touch, @event);
 		}
 		else
@@ -235,14 +230,14 @@ public class ScrollList : CCMenu
 	
 	public override void ccTouchMoved(UITouch touch, UIEvent @event)
 	{
-		CGPoint cGPoint = touch.locationInView(touch.view());
-		cGPoint = CCDirector.sharedDirector().convertToGL(cGPoint);
-		CGPoint cgPoint = NSObject.ccpSub(cGPoint, this._firstTouch);
+		CGPoint location = touch.locationInView(touch.view());
+		location = CCDirector.sharedDirector().convertToGL(location);
+		CGPoint offset = NSObject.ccpSub(location, this._firstTouch);
 		// Movement below the threshold does not scroll, so taps still reach the buttons.
-		if(Math.Abs(cgPoint.x) > global.SCROLL_SWIPE_OFFSET || Math.Abs(cgPoint.y) > global.SCROLL_SWIPE_OFFSET)
+		if(Math.Abs(offset.x) > global.SCROLL_SWIPE_OFFSET || Math.Abs(offset.y) > global.SCROLL_SWIPE_OFFSET)
 		{
 			this._isDragging = true;
-			this.dragButtons(cgPoint.y);
+			this.dragButtons(offset.y);
 			base.ccTouchMoved(touch, @event);
 		}
 		else
@@ -251,7 +246,7 @@ public class ScrollList : CCMenu
 		}
 		// The reference point advances on every move, so each drag step is incremental rather than
 		// measured from the touch start.
-		this._firstTouch = cGPoint;
+		this._firstTouch = location;
 	}
 	
 	public void stopDragging()
@@ -284,18 +279,15 @@ public class ScrollList : CCMenu
 	
 	public CCMenuItem getButtonAtIndex(int index)
 	{
-		int num = 0;
-		CCMenuItem result;
+		int i = 0;
 		foreach(CCMenuItem current in this.children_)
 		{
-			if(index == num)
+			if(index == i)
 			{
-				result = current;
-				return result;
+				return current;
 			}
-			num++;
+			i++;
 		}
-		result = null;
-		return result;
+		return null;
 	}
 }
