@@ -46,8 +46,7 @@
 					this._track.setDimensions(base.ContentSize);
 				}
 				this.calcRectFromSize(base.ContentSize);
-				bool flag = obj != null;
-				if (flag)
+				if (obj != null)
 				{
 					Manager.sharedManager().GameLayer.registerGameObject(obj);
 				}

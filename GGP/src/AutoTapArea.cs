@@ -102,16 +102,16 @@ public class AutoTapArea : CCLayer
 		this._buttonVisuals = CCSprite.spriteWithSpriteFrameName(pNameVar);
 		// Offset from the area's anchor, negative on the right because that area grows leftward
 		// from its right edge. The multiplier swaps between 3 and 2 when the portrait flag is set.
-		float num = (_side == TapAreaType.kTapAreaRight) ? (-42f * @global.IPTL()) : (38f * @global.IPTL());
+		float xOffset = (_side == TapAreaType.kTapAreaRight) ? (-42f * @global.IPTL()) : (38f * @global.IPTL());
 		if (_side == TapAreaType.kTapAreaLeft ^ XNAGlue.hackPortrait180)
 		{
-			num *= 3f;
+			xOffset *= 3f;
 		}
 		else
 		{
-			num *= 2f;
+			xOffset *= 2f;
 		}
-        this._buttonVisuals.Position = new CGPoint(num, this._buttonVisuals.ContentSize.height * 0.25f);
+        this._buttonVisuals.Position = new CGPoint(xOffset, this._buttonVisuals.ContentSize.height * 0.25f);
 
 		base.addChild(this._buttonVisuals, 1);
 		// Only the right button has a persistent highlight sprite; the left one creates a new
@@ -131,9 +131,9 @@ public class AutoTapArea : CCLayer
 		{
 			foreach (UITouch item in touches)
 			{
-				CGPoint cGPoint = item.locationInView(item.view());
-				cGPoint = CCDirector.sharedDirector().convertToGL(cGPoint);
-				if (isPointOnSide(cGPoint))
+				CGPoint location = item.locationInView(item.view());
+				location = CCDirector.sharedDirector().convertToGL(location);
+				if (isPointOnSide(location))
 				{
 					if (_side == TapAreaType.kTapAreaRight)
 					{
@@ -163,9 +163,9 @@ public class AutoTapArea : CCLayer
 		{
 			foreach (UITouch item in touches)
 			{
-				CGPoint cGPoint = item.locationInView(item.view());
-				cGPoint = CCDirector.sharedDirector().convertToGL(cGPoint);
-				if (isPointOnSide(cGPoint) && _side == TapAreaType.kTapAreaRight)
+				CGPoint location = item.locationInView(item.view());
+				location = CCDirector.sharedDirector().convertToGL(location);
+				if (isPointOnSide(location) && _side == TapAreaType.kTapAreaRight)
 				{
 					stopAllActions();
 					endHL();

@@ -25,8 +25,7 @@ public class CoinPickingObject : PhysicsPickingObject
 
 		public virtual object initWithCoin(PhysicsObject obj, PickingGroup group, ChildLayer layer)
 		{
-			bool flag = base.initWithGameObject(obj, group, layer) != null;
-			if (flag)
+			if (base.initWithGameObject(obj, group, layer) != null)
 			{
 				this._coin = (Coin)obj;
 				// The wrapper takes the coin's size so picking matches what is drawn.
@@ -57,8 +56,7 @@ public class CoinPickingObject : PhysicsPickingObject
 		/// </summary>
 		public override PhysicsObject reCreateGameObject()
 		{
-			bool flag = this._coin != null;
-			if (flag)
+			if (this._coin != null)
 			{
 				this._coin.prepareDeletion();
 				CCNode_Extensions.removeFromParentAndCleanup((CCNode)this._coin, true);
@@ -79,8 +77,7 @@ public class CoinPickingObject : PhysicsPickingObject
 		/// </summary>
 		public void registerInNewPickingGroup(PickingGroup group)
 		{
-			bool flag = this._pickingGroup != null;
-			if (flag)
+			if (this._pickingGroup != null)
 			{
 				this._pickingGroup.unregisterPickingObject(this);
 				group.registerPickingObject(this);

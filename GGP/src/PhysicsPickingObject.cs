@@ -52,8 +52,7 @@ public class PhysicsPickingObject : PhysicsBodyPickingObject
 		/// </summary>
 		public void storePhysicsObject(PhysicsObject obj)
 		{
-			bool flag = this._gameObject != null;
-			if (flag)
+			if (this._gameObject != null)
 			{
 				Manager.sharedManager().GameLayer.unregisterPhysicsObject(this._gameObject);
 				this._gameObject.prepareDeletion();
@@ -72,8 +71,7 @@ public class PhysicsPickingObject : PhysicsBodyPickingObject
 
 		public virtual object initWithGameObject(PhysicsObject obj, PickingGroup group, ChildLayer layer)
 		{
-			bool flag = base.initWithPickingGroup(group, layer) != null;
-			if (flag)
+			if (base.initWithPickingGroup(group, layer) != null)
 			{
 				this.storePhysicsObject(obj);
 				// The copy must exist before the setters below, which write into it as well.
@@ -82,16 +80,16 @@ public class PhysicsPickingObject : PhysicsBodyPickingObject
 				this.calcRectFromSize(obj.ContentSize);
 				// Seeding the property values from the object should not create undo steps, so
 				// registration is paused and only re-enabled if it was on before.
-				bool flag2 = false;
+				bool undoWasEnabled = false;
 				if (@global.UNDO_MGR.isUndoRegistrationEnabled())
 				{
-					flag2 = true;
+					undoWasEnabled = true;
 					@global.UNDO_MGR.disableUndoRegistration();
 				}
 				this.RestitutionNSNumber = NSNumber.numberWithFloat(this._gameObject.Restitution);
 				this.DensityNSNumber = NSNumber.numberWithFloat(this._gameObject.Density);
 				this.FrictionNSNumber = NSNumber.numberWithFloat(this._gameObject.Friction);
-				if (flag2)
+				if (undoWasEnabled)
 				{
 					@global.UNDO_MGR.enableUndoRegistration();
 				}
@@ -122,8 +120,7 @@ public class PhysicsPickingObject : PhysicsBodyPickingObject
 		/// </summary>
 		public virtual void overrideGameObject(PhysicsObject obj)
 		{
-			bool flag = this._gameObject != null;
-			if (flag)
+			if (this._gameObject != null)
 			{
 				Manager.sharedManager().GameLayer.unregisterPhysicsObject(this._gameObject);
 				this._gameObject.prepareDeletion();
@@ -153,8 +150,7 @@ public class PhysicsPickingObject : PhysicsBodyPickingObject
 		public override void setPosition(CGPoint position)
 		{
 			base.setPosition(position);
-			bool flag = !Manager.sharedManager().IsPlayMode;
-			if (flag)
+			if (!Manager.sharedManager().IsPlayMode)
 			{
 				this.updateGameObjectTransform();
 			}
@@ -163,8 +159,7 @@ public class PhysicsPickingObject : PhysicsBodyPickingObject
 		public override void setRectAngle(float rotation)
 		{
 			base.setRectAngle(rotation);
-			bool flag = !Manager.sharedManager().IsPlayMode;
-			if (flag)
+			if (!Manager.sharedManager().IsPlayMode)
 			{
 				this.updateGameObjectTransform();
 			}
@@ -176,8 +171,7 @@ public class PhysicsPickingObject : PhysicsBodyPickingObject
 		/// </summary>
 		public virtual void playModeChanged(NSNotification notification)
 		{
-			bool flag = !Manager.sharedManager().IsPlayMode;
-			if (flag)
+			if (!Manager.sharedManager().IsPlayMode)
 			{
 				ObjectExtensions.retain<PhysicsObject>(this._gameObject);
 				object obj = ObjectExtensions.copy<PhysicsObject>(this._gameObjectCopy);

@@ -224,8 +224,7 @@ using System;
 			this._requireInversion = false;
 			this._sourceFixture = null;
 			this._initialImpulse = 0f;
-			bool flag = this._brotherContact != null;
-			if (flag)
+			if (this._brotherContact != null)
 			{
 				this._brotherContact._brotherContact = null;
 			}
@@ -237,8 +236,7 @@ using System;
 
 		public override object init()
 		{
-			bool flag = base.init() != null;
-			if (flag)
+			if (base.init() != null)
 			{
 				this.clean();
 			}

@@ -49,8 +49,7 @@ public class TowerPickingObject : PhysicsPickingObject
 
 		public virtual object initWithTower(PhysicsObject obj, PickingGroup group, ChildLayer layer)
 		{
-			bool flag = base.initWithGameObject(obj, group, layer) != null;
-			if (flag)
+			if (base.initWithGameObject(obj, group, layer) != null)
 			{
 				this.Tower = (Tower)obj;
 				this.setDimensions(this._tower.ContentSize);
@@ -63,8 +62,7 @@ public class TowerPickingObject : PhysicsPickingObject
 			Tower tower = this.Tower;
 			this.Tower = null;
 			@global.SAFE_RELEASE_VAR<Tower>(ref tower, true);
-			bool flag = this._gameObject != null;
-			if (flag)
+			if (this._gameObject != null)
 			{
 				ObjectExtensions.release<PhysicsObject>(this._gameObject);
 				this._gameObject = null;
@@ -111,8 +109,7 @@ public class TowerPickingObject : PhysicsPickingObject
 		public override PhysicsObject reCreateGameObject()
 		{
 			CGSize a = new CGSize(0f, 0f);
-			bool flag = this.Tower != null;
-			if (flag)
+			if (this.Tower != null)
 			{
 				a = this._tower.ContentSize;
 				this.Tower.prepareDeletion();
