@@ -261,11 +261,11 @@ public class AutoTapArea : CCLayer
 	{
 		if (_canJump)
 		{
-			CCSprite cCSprite = CCSprite.spriteWithSpriteFrameName("HighlightButton.png");
-            cCSprite.Position = this._buttonVisuals.Position;
-            cCSprite.Scale = 0.5f;
-			base.addChild(cCSprite, 0);
-            cCSprite.runAction(CCSequence.actions(CCScaleTo.actionWithDuration(0.2f, 1f), CCSpawn.actions(CCScaleTo.actionWithDuration(0.2f, 1.5f), new CCFiniteTimeAction[]
+			CCSprite highlight = CCSprite.spriteWithSpriteFrameName("HighlightButton.png");
+            highlight.Position = this._buttonVisuals.Position;
+            highlight.Scale = 0.5f;
+			base.addChild(highlight, 0);
+            highlight.runAction(CCSequence.actions(CCScaleTo.actionWithDuration(0.2f, 1f), CCSpawn.actions(CCScaleTo.actionWithDuration(0.2f, 1.5f), new CCFiniteTimeAction[]
 			{
 				CCFadeOut.actionWithDuration(0.2f),
 				null

@@ -402,9 +402,9 @@ public class PhysicsObject : GameObject, NSCopying
 	{
 		for (int i = 0; i < _mountedNodes.size(); i++)
 		{
-			CCNode cCNode = _mountedNodes[i];
-			cCNode.Position = NSObject.ccpSub(_originalPosition, this._mountedPositionOffsets[i]);
-			cCNode.Rotation = this._originalRotation - this._mountedRotationOffsets[i];
+			CCNode mountedNode = _mountedNodes[i];
+			mountedNode.Position = NSObject.ccpSub(_originalPosition, this._mountedPositionOffsets[i]);
+			mountedNode.Rotation = this._originalRotation - this._mountedRotationOffsets[i];
 		}
 		_mountedPositionOffsets.clear();
 		_mountedRotationOffsets.clear();

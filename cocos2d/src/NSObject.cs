@@ -162,12 +162,12 @@ public class NSObject : id
     /// </summary>
     public static float ccpAngle(CGPoint a, CGPoint b)
     {
-        float num = StdC.acosf(NSObject.ccpDot(NSObject.ccpNormalize(a), NSObject.ccpNormalize(b)));
-        if (StdC.fabs(num) < NSObject.kCGPointEpsilon)
+        float angle = StdC.acosf(NSObject.ccpDot(NSObject.ccpNormalize(a), NSObject.ccpNormalize(b)));
+        if (StdC.fabs(angle) < NSObject.kCGPointEpsilon)
         {
             return 0f;
         }
-        return num;
+        return angle;
     }
     /// <summary>
     /// atan2 of the cross and dot products gives a signed angle in (-pi, pi]; a positive value
@@ -175,25 +175,25 @@ public class NSObject : id
     /// </summary>
     public static float ccpAngleSigned(CGPoint a, CGPoint b)
     {
-        CGPoint cGPoint = NSObject.ccpNormalize(a);
-        CGPoint cGPoint2 = NSObject.ccpNormalize(b);
-        float num = StdC.atan2f(cGPoint.x * cGPoint2.y - cGPoint.y * cGPoint2.x, NSObject.ccpDot(cGPoint, cGPoint2));
-        if (StdC.fabs(num) < NSObject.kCGPointEpsilon)
+        CGPoint unitA = NSObject.ccpNormalize(a);
+        CGPoint unitB = NSObject.ccpNormalize(b);
+        float angle = StdC.atan2f(unitA.x * unitB.y - unitA.y * unitB.x, NSObject.ccpDot(unitA, unitB));
+        if (StdC.fabs(angle) < NSObject.kCGPointEpsilon)
         {
             return 0f;
         }
-        return num;
+        return angle;
     }
     public static CGPoint ccpRotateByAngle(CGPoint v, CGPoint pivot, float angle)
     {
-        CGPoint cGPoint = NSObject.ccpSub(v, pivot);
-        float x = cGPoint.x;
-        float num = StdC.cosf(angle);
-        float num2 = StdC.sinf(angle);
-        cGPoint.x = x * num - cGPoint.y * num2;
-        cGPoint.y = x * num2 + cGPoint.y * num;
-        cGPoint = NSObject.ccpAdd(cGPoint, pivot);
-        return cGPoint;
+        CGPoint offset = NSObject.ccpSub(v, pivot);
+        float x = offset.x;
+        float cos = StdC.cosf(angle);
+        float sin = StdC.sinf(angle);
+        offset.x = x * cos - offset.y * sin;
+        offset.y = x * sin + offset.y * cos;
+        offset = NSObject.ccpAdd(offset, pivot);
+        return offset;
     }
     public static CGPoint ccpForAngle(float a)
     {
@@ -245,15 +245,15 @@ public class NSObject : id
         {
             return 0f;
         }
-        int num = 0;
+        int length = 0;
         // The run is any mix of these characters, so "1-2" is taken as one token; separators must
         // be other characters.
-        while (startIndex + num < text.Length && "0123456789.-".IndexOf(text[startIndex + num]) >= 0)
+        while (startIndex + length < text.Length && "0123456789.-".IndexOf(text[startIndex + length]) >= 0)
         {
-            num++;
+            length++;
         }
-        float result = Convert.ToSingle(text.Substring(startIndex, num), CultureInfo.InvariantCulture);
-        startIndex += num;
+        float result = Convert.ToSingle(text.Substring(startIndex, length), CultureInfo.InvariantCulture);
+        startIndex += length;
         return result;
     }
     /// <summary>
@@ -340,16 +340,16 @@ public class NSObject : id
     {
         // The new translation is the old transform applied to (x, y), so the offset is given in
         // the transform's own rotated and scaled space.
-        CGPoint cGPoint = NSObject.CGPointApplyAffineTransform(new CGPoint(x, y), ref m);
+        CGPoint translation = NSObject.CGPointApplyAffineTransform(new CGPoint(x, y), ref m);
         // The arguments are in constructor order a, b, c, d, which reads col1.X, col2.X, col1.Y,
         // col2.Y.
-        return new CGAffineTransform(m.col1.X, m.col2.X, m.col1.Y, m.col2.Y, cGPoint.x, cGPoint.y);
+        return new CGAffineTransform(m.col1.X, m.col2.X, m.col1.Y, m.col2.Y, translation.x, translation.y);
     }
     public static CGAffineTransform CGAffineTransformRotate(CGAffineTransform m, float angleInRadians)
     {
-        float num = StdC.cos(angleInRadians);
-        float num2 = StdC.sin(angleInRadians);
-        CGAffineTransform value = new CGAffineTransform(num, num2, -num2, num, 0f, 0f);
+        float cos = StdC.cos(angleInRadians);
+        float sin = StdC.sin(angleInRadians);
+        CGAffineTransform value = new CGAffineTransform(cos, sin, -sin, cos, 0f, 0f);
         return value * m;
     }
     public static CGAffineTransform CGAffineTransformScale(CGAffineTransform m, float x, float y)
@@ -369,17 +369,17 @@ public class NSObject : id
         float x2 = m.col2.X;
         float y = m.col1.Y;
         float y2 = m.col2.Y;
-        // Determinant of the 2x2 part. If it is zero, num stays 0 and the result is an all-zero
+        // Determinant of the 2x2 part. If it is zero, det stays 0 and the result is an all-zero
         // transform instead of an exception.
-        float num = x * y2 - x2 * y;
-        if (num != 0f)
+        float det = x * y2 - x2 * y;
+        if (det != 0f)
         {
-            num = 1f / num;
+            det = 1f / det;
         }
-        B.col1.X = num * y2;
-        B.col2.X = -num * x2;
-        B.col1.Y = -num * y;
-        B.col2.Y = num * x;
+        B.col1.X = det * y2;
+        B.col2.X = -det * x2;
+        B.col1.Y = -det * y;
+        B.col2.Y = det * x;
         // The inverse translation is the negated, inverse-transformed original offset, so B
         // applied after m returns a point to itself.
         B.translation.X = -(B.col1.X * m.translation.X + B.col1.Y * m.translation.Y);
