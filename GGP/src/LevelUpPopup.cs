@@ -134,7 +134,7 @@ public class LevelUpPopup : CCColorLayer
 	{
 		// Adds a fixed 180-point margin, scaled by IPTL, to the widest label measured in
 		// createContent; for example, a 300-wide label gives a 480-wide frame at scale 1.
-		this.maxWidth += 180f * (float)global::@global.IPTL();
+		this.maxWidth += 180f * global::@global.IPTL();
 		this._frame = FramedSpriteCache.sFramedSpriteWithName("FramedSprite1Desc");
 		this._frame.AnchorPoint = new CGPoint(0.5f, 0.5f);
 		this._frame.requestSize(new CGSize(this.maxWidth, winSize.height * LevelUpPopup.PERCENTAGE_Y), 2);
@@ -151,17 +151,17 @@ public class LevelUpPopup : CCColorLayer
 		{
 			Utils.sharedUtils().formattedNumberStringFromInt(Savegame.sharedSavegame().PlayerLevel + 1)
 		});
-		this._titleLabel = CCLabelTTF.labelWithString(text, "prometheanbe.ttf", 49f * (float)global::@global.IPTL());
+		this._titleLabel = CCLabelTTF.labelWithString(text, "prometheanbe.ttf", 49f * global::@global.IPTL());
 		// Positions run top-down: title at 60% height plus 100, reward 80 below, amount 50 below
 		// that, coins another 80 below.
-		this._titleLabel.Position = new CGPoint(winSize.width * LevelUpPopup.PERCENTAGE_X, winSize.height * LevelUpPopup.PERCENTAGE_Y + 100f * (float)global::@global.IPTL());
+		this._titleLabel.Position = new CGPoint(winSize.width * LevelUpPopup.PERCENTAGE_X, winSize.height * LevelUpPopup.PERCENTAGE_Y + 100f * global::@global.IPTL());
 		base.addChild(this._titleLabel, 1);
 		this._titleLabel.setVisible(false);
 		CGSize contentSize = this._titleLabel.ContentSize;
 		this.maxWidth = contentSize.width;
 		text = global::@global.GET_TEXT("levelUpMenu_reward");
-		this._rewardLabel = CCLabelTTF.labelWithString(text, "prometheanbe.ttf", 42f * (float)global::@global.IPTL());
-		this._rewardLabel.Position = new CGPoint(winSize.width * LevelUpPopup.PERCENTAGE_X, this._titleLabel.Position.y - 80f * (float)global::@global.IPTL());
+		this._rewardLabel = CCLabelTTF.labelWithString(text, "prometheanbe.ttf", 42f * global::@global.IPTL());
+		this._rewardLabel.Position = new CGPoint(winSize.width * LevelUpPopup.PERCENTAGE_X, this._titleLabel.Position.y - 80f * global::@global.IPTL());
 		base.addChild(this._rewardLabel, 1);
 		this._rewardLabel.setVisible(false);
 		contentSize = this._rewardLabel.ContentSize;
@@ -174,8 +174,8 @@ public class LevelUpPopup : CCColorLayer
 		{
 			Utils.sharedUtils().formattedNumberStringFromInt(1000)
 		});
-		this._priceLabel = CCLabelTTF.labelWithString(text, "prometheanbe.ttf", 42f * (float)global::@global.IPTL());
-		this._priceLabel.Position = new CGPoint(winSize.width * LevelUpPopup.PERCENTAGE_X, this._rewardLabel.Position.y - 50f * (float)global::@global.IPTL());
+		this._priceLabel = CCLabelTTF.labelWithString(text, "prometheanbe.ttf", 42f * global::@global.IPTL());
+		this._priceLabel.Position = new CGPoint(winSize.width * LevelUpPopup.PERCENTAGE_X, this._rewardLabel.Position.y - 50f * global::@global.IPTL());
 		base.addChild(this._priceLabel, 1);
 		this._priceLabel.setVisible(false);
 		contentSize = this._priceLabel.ContentSize;
@@ -184,7 +184,7 @@ public class LevelUpPopup : CCColorLayer
 			this.maxWidth = contentSize.width;
 		}
 		this._rewardImage = CCSprite.spriteWithSpriteFrameName("LevelUpMenuCoins.png");
-		this._rewardImage.Position = new CGPoint(winSize.width * LevelUpPopup.PERCENTAGE_X, this._priceLabel.Position.y - 80f * (float)global::@global.IPTL());
+		this._rewardImage.Position = new CGPoint(winSize.width * LevelUpPopup.PERCENTAGE_X, this._priceLabel.Position.y - 80f * global::@global.IPTL());
 		base.addChild(this._rewardImage, 1);
 		this._rewardImage.setVisible(false);
 	}
@@ -202,7 +202,7 @@ public class LevelUpPopup : CCColorLayer
 		// coordinates.
 		this._menu = CCMenu.menuWithItems(null, new object[0]);
 		this._menu.Position = CGPoint.Zero;
-		CGSize btnSize = new CGSize(winSize.width * 0.4f, 120f * (float)global::@global.IPTL());
+		CGSize btnSize = new CGSize(winSize.width * 0.4f, 120f * global::@global.IPTL());
 		this._upgrade = (MonstersGenericButton)MonstersGenericButton.genericButtonWithText(global::@global.GET_TEXT("levelUpMenu_continue"));
 		this._upgrade.setupPosition(new CGPoint(winSize.width * LevelUpPopup.PERCENTAGE_X, winSize.height / 6f), new CGPoint(0.5f, 0.5f), this, this._menu, btnSize, 1);
 		this._upgrade.MenuItem.DrawArea = global::@global.DRAW_AREAS;

@@ -81,15 +81,15 @@ public class LevelUpRewardPopup : RewardPopup, RENRETIXAnimationProtocol
 		this._contentMaxWidth = 0;
 		this._contentMaxHeight = 0;
 		this._starImage = CCSprite.spriteWithSpriteFrameName("popUpStar.png");
-		this._starImage.Position = new CGPoint(winSize.width * LevelUpRewardPopup.PERCENTAGE_X, winSize.height * LevelUpRewardPopup.PERCENTAGE_Y + 130f * (float)global::@global.IPTL());
+		this._starImage.Position = new CGPoint(winSize.width * LevelUpRewardPopup.PERCENTAGE_X, winSize.height * LevelUpRewardPopup.PERCENTAGE_Y + 130f * global::@global.IPTL());
 		base.addChild(this._starImage, 1);
 		this._starImage.setVisible(false);
 		string text = NSString.stringWithFormat(global::@global.GET_TEXT("consumablesMenu_levelFormat"), new object[]
 		{
 			Utils.sharedUtils().formattedNumberStringFromInt(Savegame.sharedSavegame().PlayerLevel + 1)
 		});
-		this._titleLabel = CCLabelTTF.labelWithString(text, "prometheanbe.ttf", 49f * (float)global::@global.IPTL());
-		this._titleLabel.Position = new CGPoint(winSize.width * LevelUpRewardPopup.PERCENTAGE_X, this._starImage.Position.y - 70f * (float)global::@global.IPTL());
+		this._titleLabel = CCLabelTTF.labelWithString(text, "prometheanbe.ttf", 49f * global::@global.IPTL());
+		this._titleLabel.Position = new CGPoint(winSize.width * LevelUpRewardPopup.PERCENTAGE_X, this._starImage.Position.y - 70f * global::@global.IPTL());
 		base.addChild(this._titleLabel, 1);
 		this._titleLabel.setVisible(false);
 		CGSize contentSize = this._titleLabel.ContentSize;
@@ -98,8 +98,8 @@ public class LevelUpRewardPopup : RewardPopup, RENRETIXAnimationProtocol
 		// example, at scale 1 that is 70+60+40+100 = 270, plus margins later.
 		this._contentMaxHeight += (int)(this._starImage.Position.y - this._titleLabel.Position.y);
 		text = global::@global.GET_TEXT("levelUpMenu_reward");
-		this._rewardLabel = CCLabelTTF.labelWithString(text, "prometheanbe.ttf", 42f * (float)global::@global.IPTL());
-		this._rewardLabel.Position = new CGPoint(winSize.width * LevelUpRewardPopup.PERCENTAGE_X, this._titleLabel.Position.y - 60f * (float)global::@global.IPTL());
+		this._rewardLabel = CCLabelTTF.labelWithString(text, "prometheanbe.ttf", 42f * global::@global.IPTL());
+		this._rewardLabel.Position = new CGPoint(winSize.width * LevelUpRewardPopup.PERCENTAGE_X, this._titleLabel.Position.y - 60f * global::@global.IPTL());
 		base.addChild(this._rewardLabel, 1);
 		this._rewardLabel.setVisible(false);
 		contentSize = this._rewardLabel.ContentSize;
@@ -112,8 +112,8 @@ public class LevelUpRewardPopup : RewardPopup, RENRETIXAnimationProtocol
 		{
 			Utils.sharedUtils().formattedNumberStringFromInt(1000)
 		});
-		this._priceLabel = CCLabelTTF.labelWithString(text, "prometheanbe.ttf", 42f * (float)global::@global.IPTL());
-		this._priceLabel.Position = new CGPoint(winSize.width * LevelUpRewardPopup.PERCENTAGE_X, this._rewardLabel.Position.y - 40f * (float)global::@global.IPTL());
+		this._priceLabel = CCLabelTTF.labelWithString(text, "prometheanbe.ttf", 42f * global::@global.IPTL());
+		this._priceLabel.Position = new CGPoint(winSize.width * LevelUpRewardPopup.PERCENTAGE_X, this._rewardLabel.Position.y - 40f * global::@global.IPTL());
 		base.addChild(this._priceLabel, 1);
 		this._priceLabel.setVisible(false);
 		contentSize = this._priceLabel.ContentSize;
@@ -123,7 +123,7 @@ public class LevelUpRewardPopup : RewardPopup, RENRETIXAnimationProtocol
 		}
 		this._contentMaxHeight += (int)(this._rewardLabel.Position.y - this._priceLabel.Position.y);
 		this._rewardImage = CCSprite.spriteWithSpriteFrameName("popUpCoins.png");
-		this._rewardImage.Position = new CGPoint(winSize.width * LevelUpRewardPopup.PERCENTAGE_X, this._priceLabel.Position.y - 100f * (float)global::@global.IPTL());
+		this._rewardImage.Position = new CGPoint(winSize.width * LevelUpRewardPopup.PERCENTAGE_X, this._priceLabel.Position.y - 100f * global::@global.IPTL());
 		base.addChild(this._rewardImage, 1);
 		this._rewardImage.setVisible(false);
 		this._contentMaxHeight += (int)(this._priceLabel.Position.y - this._rewardImage.Position.y);
@@ -132,27 +132,26 @@ public class LevelUpRewardPopup : RewardPopup, RENRETIXAnimationProtocol
 		this._starsAnim = (RENRETIXAnimationNode)RENRETIXAnimationNode.renretixAnimationNodeWithAnimationName(Utils.sharedResourcePath("levelUpCoinShine.renretix"));
 		this._starsAnim.Texture = ((ImageResource)ResourceManager.sharedResourceManager().getResource("levelUpCoinShine")).Texture;
 		this._starsAnim.Delegate = this;
-		this._starsAnim.Position = new CGPoint(winSize.width * LevelUpRewardPopup.PERCENTAGE_X, this._priceLabel.Position.y - 100f * (float)global::@global.IPTL());
+		this._starsAnim.Position = new CGPoint(winSize.width * LevelUpRewardPopup.PERCENTAGE_X, this._priceLabel.Position.y - 100f * global::@global.IPTL());
 		base.addChild(this._starsAnim, 2);
 	}
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public override void acceptPressed()
 	{
-		int num = Savegame.sharedSavegame().PlayerLevel + 1;
-		string text = "LevelUpReward" + num;
+		int nextLevel = Savegame.sharedSavegame().PlayerLevel + 1;
+		string reviewKey = "LevelUpReward" + nextLevel;
 		// Only levels 4, 8, 12 and so on qualify; the key makes each such level ask at most once
 		// ever.
-		bool flag = num >= 4 && num % 4 == 0;
-		if (flag && this.showReviewPopup(text))
+		if (nextLevel >= 4 && nextLevel % 4 == 0 && this.showReviewPopup(reviewKey))
 		{
-			string[] array = new string[]
+			string[] buttons = new string[]
 			{
 				NSObject.NSLocalizedString("Yes", "Message box button"),
 				NSObject.NSLocalizedString("No", "Message box button")
 			};
 			if (NSObject.CurrentLanguage == "en")
 			{
-				array = new string[]
+				buttons = new string[]
 				{
 					"Rate",
 					"Not now"
@@ -160,7 +159,7 @@ public class LevelUpRewardPopup : RewardPopup, RENRETIXAnimationProtocol
 			}
 			if (NSObject.CurrentLanguage == "de")
 			{
-				array = new string[]
+				buttons = new string[]
 				{
 					"Bewerte",
 					"Später"
@@ -168,7 +167,7 @@ public class LevelUpRewardPopup : RewardPopup, RENRETIXAnimationProtocol
 			}
 			if (NSObject.CurrentLanguage == "fr")
 			{
-				array = new string[]
+				buttons = new string[]
 				{
 					"Évaluation",
 					"Plus tard"
@@ -179,7 +178,7 @@ public class LevelUpRewardPopup : RewardPopup, RENRETIXAnimationProtocol
 			{
 				message = "重力小子2";
 			}
-			Guide.BeginShowMessageBox(message, NSObject.NSLocalizedString("Love Gravity Guy 2? Please rate it at the Marketplace.", ""), array, 0, MessageBoxIcon.None, new AsyncCallback(this.UpdateDialogGetMBResult), null);
+			Guide.BeginShowMessageBox(message, NSObject.NSLocalizedString("Love Gravity Guy 2? Please rate it at the Marketplace.", ""), buttons, 0, MessageBoxIcon.None, new AsyncCallback(this.UpdateDialogGetMBResult), null);
 			// Returns without finishing; the popup is finished from the message box callback
 			// instead.
 			return;
@@ -191,8 +190,8 @@ public class LevelUpRewardPopup : RewardPopup, RENRETIXAnimationProtocol
 	{
 		// A null result (the box was dismissed) and any button other than the first both count as
 		// a refusal.
-		int? num = Guide.EndShowMessageBox(userResult);
-		if (num.HasValue && num.Value == 0)
+		int? button = Guide.EndShowMessageBox(userResult);
+		if (button.HasValue && button.Value == 0)
 		{
 			this.userPressedRate();
 		}
@@ -227,14 +226,14 @@ public class LevelUpRewardPopup : RewardPopup, RENRETIXAnimationProtocol
 		}
 		if (!Savegame.sharedSavegame().RequestForReviewData.objectForKey("hasReviewed").boolValue())
 		{
-			int num = Savegame.sharedSavegame().RequestForReviewData.objectForKey("refusalCount").intValue();
+			int refusalCount = Savegame.sharedSavegame().RequestForReviewData.objectForKey("refusalCount").intValue();
 			// A null key ignores the refusal count, so only the cap itself and hasReviewed can
 			// block it.
 			if (key == null)
 			{
-				num = 0;
+				refusalCount = 0;
 			}
-			if (num < GlobalVariables.sharedGlobalVariables().getSystemValue("ReviewPopup.refusalsPerVersion"))
+			if (refusalCount < GlobalVariables.sharedGlobalVariables().getSystemValue("ReviewPopup.refusalsPerVersion"))
 			{
 				// Marks the session and the level key before showing, so a refusal is not needed
 				// to stop repeats.
@@ -253,8 +252,8 @@ public class LevelUpRewardPopup : RewardPopup, RENRETIXAnimationProtocol
 	{
 		// Each refusal increments the saved count; once it reaches ReviewPopup.refusalsPerVersion,
 		// keyed prompts stop.
-		int num = Savegame.sharedSavegame().RequestForReviewData.objectForKey("refusalCount").intValue();
-		Savegame.sharedSavegame().RequestForReviewData.setObject(NSNumber.numberWithInt(num + 1), "refusalCount");
+		int refusalCount = Savegame.sharedSavegame().RequestForReviewData.objectForKey("refusalCount").intValue();
+		Savegame.sharedSavegame().RequestForReviewData.setObject(NSNumber.numberWithInt(refusalCount + 1), "refusalCount");
 		FlurryAPI.logEvent("ReviewPopup", NSDictionary.dictionaryWithObjectsAndKeys(new object[]
 		{
 			"Later",
@@ -267,16 +266,16 @@ public class LevelUpRewardPopup : RewardPopup, RENRETIXAnimationProtocol
 	{
 		// Once hasReviewed is set, showReviewPopup never returns true again.
 		Savegame.sharedSavegame().RequestForReviewData.setObject(NSNumber.numberWithBool(true), "hasReviewed");
-		string text = this.urlString();
+		string url = this.urlString();
 		FlurryAPI.logEvent("ReviewPopup", NSDictionary.dictionaryWithObjectsAndKeys(new object[]
 		{
 			"Rate",
 			"outcome",
 			null
 		}));
-		if (text != null)
+		if (url != null)
 		{
-			Utils.openURL(text);
+			Utils.openURL(url);
 		}
 	}
 	[MethodImpl(MethodImplOptions.NoInlining)]

@@ -125,7 +125,7 @@ public class RewardPopup : CCLayer
 		this._blackLayer.setContentSize(new CGSize((float)this._contentMaxWidth, Utils.winSize().height));
 		this._blackLayer.setAnchorPoint(new CGPoint(0f, 0f));
 		this._blackLayer.setPosition(new CGPoint(Utils.winSize().width - this._blackLayer.ContentSize.width, 0f));
-		this._gradient.setContentSize(new CGSize(200f * (float)global::@global.IPTL(), Utils.winSize().height));
+		this._gradient.setContentSize(new CGSize(200f * global::@global.IPTL(), Utils.winSize().height));
 		this._gradient.setAnchorPoint(new CGPoint(0f, 0f));
 		this._gradient.setPosition(new CGPoint(this._blackLayer.Position.x - this._gradient.ContentSize.width, 0f));
 	}
@@ -167,7 +167,7 @@ public class RewardPopup : CCLayer
 		CGSize winSize = Utils.winSize();
 		this._menu = CCMenu.menuWithItems(null, new object[0]);
 		this._menu.Position = CGPoint.Zero;
-		CGSize btnSize = new CGSize(winSize.width * 0.35f, 90f * (float)global::@global.IPTL());
+		CGSize btnSize = new CGSize(winSize.width * 0.35f, 90f * global::@global.IPTL());
 		this._acceptButton = (HexagonGenericButton)HexagonGenericButton.genericButtonWithText(global::@global.GET_TEXT("levelUpMenu_continue"));
 		this._acceptButton.setupPosition(new CGPoint(pos.x, winSize.height * 0.17f), new CGPoint(0.5f, 0.5f), this, this._menu, btnSize, 1);
 		this._acceptButton.MenuItem.DrawArea = global::@global.DRAW_AREAS;
