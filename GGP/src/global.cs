@@ -1710,12 +1710,11 @@ public static class @global
                 int frameOffset = (int)renretix.anims[0].frames[frame].verticesOffset;
                 for (int vertex = 0; vertex < verticesPerFrame; vertex++)
                 {
-                    // The source index is vertex * verticesPerFrame + frame. The following
-                    // components of that element sit one and two strides further on.
-                    int source = vertex * (int)verticesPerFrame + frame;
-                    vertices[frameOffset + vertex * 3] = renretix.vertices[source];
-                    vertices[frameOffset + vertex * 3 + 1] = renretix.vertices[source + componentStride];
-                    vertices[frameOffset + vertex * 3 + 2] = renretix.vertices[source + (int)(framesAmount * 2 * verticesPerFrame)];
+                    // The source index is vertex * framesAmount + frame. The y component of that
+                    // element sits one stride further on.
+                    int source = vertex * (int)framesAmount + frame;
+                    vertices[frameOffset + vertex * 2] = renretix.vertices[source];
+                    vertices[frameOffset + vertex * 2 + 1] = renretix.vertices[source + componentStride];
                 }
             }
             // This replaces the array that was read from the file, so any later access to vertices
