@@ -25,18 +25,17 @@ public class LevelDataTests
 	{
 		// One animation of 2 frames of 3 vertices, compression type 2: all x (each vertex's frames in
 		// turn), then all y; no indices or texcoords. Vertex v of frame f is (10v + f, 100 + 10v + f).
-		var bytes = new MemoryStream();
-		var w = new BinaryWriter(bytes);
-		w.Write(1u); w.Write(2u); w.Write((byte)'a'); w.Write((byte)0); w.Write(2u);
-		foreach (uint offset in new uint[] { 0, 6 })
-			foreach (uint v in new uint[] { 3, offset, 0, 0, 0, 0 }) w.Write(v);
-		w.Write(2u); w.Write(6u);
-		for (int c = 0; c < 2; c++)
-			for (int v = 0; v < 3; v++)
-				for (int f = 0; f < 2; f++) w.Write(100f * c + 10 * v + f);
-		w.Write(0u); w.Write(0u);
-		using (Stream file = NSFileManager.IsoStore.CreateFile("compressed.renretix"))
-			file.Write(bytes.ToArray());
+		using (var w = new BinaryWriter(NSFileManager.IsoStore.CreateFile("compressed.renretix")))
+		{
+			w.Write(1u); w.Write(2u); w.Write((byte)'a'); w.Write((byte)0); w.Write(2u);
+			foreach (uint offset in new uint[] { 0, 6 })
+				foreach (uint v in new uint[] { 3, offset, 0, 0, 0, 0 }) w.Write(v);
+			w.Write(2u); w.Write(6u);
+			for (int c = 0; c < 2; c++)
+				for (int v = 0; v < 3; v++)
+					for (int f = 0; f < 2; f++) w.Write(100f * c + 10 * v + f);
+			w.Write(0u); w.Write(0u);
+		}
 		Assert.Equal(new float[] { 0, 100, 10, 110, 20, 120, 1, 101, 11, 111, 21, 121 },
 			@global.readRENRETIXFile("isostore:compressed.renretix").vertices);
 	}
